@@ -1,0 +1,57 @@
+using System.Windows;
+
+using ZalteTia.Common;
+
+namespace ZalteTia.Views
+{
+    /// <summary>
+    /// 登记指纹 - 窗体
+    /// </summary>
+    public partial class RecordFinger : Window, IWindow
+    {
+        public RecordFinger()
+        {
+            this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// The explicit IWindow members forward to Window; removing one breaks any caller that
+        /// reaches this window only through IWindow.
+        /// </summary>
+        void IWindow.Show()
+        {
+            this.Show();
+        }
+
+        void IWindow.Close()
+        {
+            this.Close();
+        }
+
+        bool IWindow.Activate()
+        {
+            return this.Activate();
+        }
+
+        object IWindow.DataContext
+        {
+            get
+            {
+                return this.DataContext;
+            }
+            set
+            {
+                this.DataContext = value;
+            }
+        }
+
+        /// <summary>
+        /// Blocks the caller until the window closes; the result is the window's DialogResult and
+        /// can be null.
+        /// </summary>
+        bool? IWindow.ShowDialog()
+        {
+            return this.ShowDialog();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System.ComponentModel;
+
+namespace ZalteTia.DataInfo;
+
+public enum CardResult
+{
+    [Description("")]
+    None = 0x0,
+    [Description("验证失败")]
+    Failed = 0x1,
+    [Description("单卡验证成功")]
+    SingleSuccess = 0x2,
+    [Description("多卡之一验证成功")]
+    Success = 0x3,
+    [Description("多卡全部验证成功")]
+    AllSuccess = 0x4,
+    [Description("密码错误")]
+    ErrorPassword = 0x80,
+    [Description("个人密码正确")]
+    PasswordSuccess = 0x81,
+    [Description("公共密码正确")]
+    PublicPasswordSuccess = 0x82,
+}

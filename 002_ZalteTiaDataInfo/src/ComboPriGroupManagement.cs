@@ -1,0 +1,18 @@
+namespace ZalteTia.DataInfo
+{
+    public class ComboPriGroupManagement : PriGroupManagement
+    {
+        /// <summary>
+        /// Each new combo group gets the lowest unused sid.
+        /// </summary>
+        public override PrivilegeGroup GenerateDataInfo()
+        {
+            ComboPrivileGroup group = new ComboPrivileGroup()
+            {
+                Sid = getNewSid()
+            };
+
+            return group;
+        }
+    }
+}

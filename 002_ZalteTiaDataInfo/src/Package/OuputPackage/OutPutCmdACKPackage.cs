@@ -1,0 +1,15 @@
+namespace ZalteTia.DataInfo.Package.OuputPackage
+{
+    public abstract class OutPutCmdAckPackage : OutputPackageBase
+    {
+        
+
+        /// <summary>
+        /// The reply's type byte itself is the acknowledgement code, and the payload is ignored.
+        /// </summary>
+        protected override void doHandleResut(byte dataType, byte[] data)
+        {
+            resultData = (CmdAck)dataType;
+        }
+    }
+}

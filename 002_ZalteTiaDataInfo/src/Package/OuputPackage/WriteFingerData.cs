@@ -1,0 +1,26 @@
+using System;
+
+namespace ZalteTia.DataInfo.Package.OuputPackage
+{
+    public class WriteFingerData : OutPutCmdAckPackage
+    {
+        byte sid;
+        public WriteFingerData(byte sid,byte [] data)
+        {
+            PackageType = 0x30;
+            PackageData = new byte[129];
+            PackageData[0] = sid;
+             // The template is expected to be at least 128 bytes, and only the first 128 are
+             // copied after the sid.
+             Array.Copy(data ,0,PackageData,1,128);
+            this.sid = sid;
+        }
+        public override string RequestName
+        {
+            get
+            {
+                return "下发指纹数据:"+sid;
+            }
+        }
+    }
+}
