@@ -23,13 +23,12 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
                   && data[0] == sid && data[1] == 0xa2)
             {
                 PrivilegeInfo information = null;
-                // The record type depends on the device type, and devices other than FINGER get
-                // ComboPrivilegeInfo.
+                // The record type depends on the device type: FINGER, IC, else COMBO.
                 if (ServerType.deviceType==DeviceType .FINGER  )
                 {
                     information = new FingerPrivilegeInfo();
                 }
-                else if (ServerType.deviceType == DeviceType.FINGER)
+                else if (ServerType.deviceType == DeviceType.IC)
                 {
                     information = new PrivilegeInfo();
                 }
