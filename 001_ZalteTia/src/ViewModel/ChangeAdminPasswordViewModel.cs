@@ -98,7 +98,7 @@ namespace ZalteTia.ViewModel
             }
             // The write is sent only after the device has accepted the old password.
             DataInfo.CmdAck result = ComManagement.Instance.SendReuqest<DataInfo.CmdAck>(new DataInfo.Package.OuputPackage.WriteAdminPassword(password1));
-            if (result == DataInfo.CmdAck.Ok)
+            if (result == DataInfo.CmdAck.Success)
             {
                 Close();
             }

@@ -14,7 +14,7 @@ namespace ZalteTia.ViewModel
     /// </summary>
    public class ChangeCardIDViewModel : ChildWindowViewModelBase<ChangeCardID>
     {
-       private EmployeeManagement doEmployee = new EmployeeManagement();
+       private DataInfo.EmployeeManagement doEmployee = new DataInfo.EmployeeManagement();
         public ChangeCardIDViewModel(PrivilegeInfo info)
             : base("更换卡号")
        {
@@ -53,7 +53,7 @@ namespace ZalteTia.ViewModel
         /// 卡号
         /// </summary>
         public uint CardIdNum { get; private set; }
-        private EmployeeManagement doPri = new EmployeeManagement();
+        private DataInfo.EmployeeManagement doPri = new DataInfo.EmployeeManagement();
         public string CardIDString
         {
             get

@@ -35,7 +35,7 @@ namespace ZalteTia.ViewModel
             combo = true;
            
         }
-        private EmployeeManagement doPri = new EmployeeManagement();
+        private DataInfo.EmployeeManagement doPri = new DataInfo.EmployeeManagement();
         private byte ncard;
         #region 验证列表
         private bool _combo;
@@ -111,7 +111,7 @@ namespace ZalteTia.ViewModel
             }
             // The cached value is changed before sending, because WriteNCard takes the cached
             // object.
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new DataInfo.Package.OuputPackage.WriteNCard(CacheManagement.Instance.nCard)) == CmdAck.Ok)
+            if (ComManagement.Instance.SendReuqest<CmdAck>(new DataInfo.Package.OuputPackage.WriteNCard(CacheManagement.Instance.nCard)) == CmdAck.Success)
             {
                 UserMessageBox.Info("保存成功", "系统信息");
                 return;

@@ -79,7 +79,7 @@ namespace ZalteTia.ViewModel
             if (ComManagement.Instance.SendReuqest<string>(new DataInfo.Package.OuputPackage.ReadPublicPassword()) == oldPsw)
             {
                 DataInfo.CmdAck result = ComManagement.Instance.SendReuqest<DataInfo.CmdAck>(new DataInfo.Package.OuputPackage.WritePublicPassword(this.password1));
-                if (result == DataInfo.CmdAck.Ok)
+                if (result == DataInfo.CmdAck.Success)
                 {
                     // The window closes only on an Ok acknowledgement. Any other result is shown
                     // by its enum name.

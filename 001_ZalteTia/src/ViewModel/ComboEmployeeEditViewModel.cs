@@ -1,12 +1,8 @@
 using System;
 using ZalteTia.DataInfo;
-using ZalteTia.DataInfo.UserOperation;
 using ZalteTia.Module.Message;
-using ZalteTia.DataInfo.Helper;
-using ZalteTia.DataInfo.UserControlCmd;
 using ZalteTia.DataInfo.Package;
 using ZalteTia.DataInfo.Package.OuputPackage;
-using ZalteTia.DataInfo.Package.InputPackage;
 
 namespace ZalteTia.ViewModel
 {
@@ -97,7 +93,7 @@ namespace ZalteTia.ViewModel
                         // its data blocks are sent. Any failed ack stops the loop while the record
                         // stays saved and the cache is kept.
                         if ((int)ComManagement.Instance.SendReuqest<CmdAck>(new WriteFingerID((byte)m.Key,
-                            currentCombo.personId)) == (int)AckValue.success)
+                            currentCombo.personId)) == (int)CmdAck.Success)
                         {
                             // Each cached template is sent as four 128-byte blocks, so m.Value
                             // must hold at least 512 bytes or Array.Copy throws. Block i = 2
@@ -107,7 +103,7 @@ namespace ZalteTia.ViewModel
                                 byte[] temp = new byte[128];
                                 Array.Copy(m.Value, i * 128, temp, 0, 128);
                                 if ((int)ComManagement.Instance.SendReuqest<CmdAck>(
-                                    new WriteFingerData(i, temp)) != (int)AckValue.success)
+                                    new WriteFingerData(i, temp)) != (int)CmdAck.Success)
                                 {
                                     UserMessageBox.Info("下载指纹失败", "系统信息");
                                     return;

@@ -85,7 +85,7 @@ namespace ZalteTia.ViewModel
                     CurrentFinger.fingerId = 0;
                     setCurrentFinger();
                 }
-                else if (ComManagement.Instance.SendReuqest<CmdAck>(new DeleteComboFingerID(CurrentFinger.FingerAssignInt,comInfo.personId)) == CmdAck.OK)
+                else if (ComManagement.Instance.SendReuqest<CmdAck>(new DeleteComboFingerID(CurrentFinger.FingerAssignInt,comInfo.personId)) == CmdAck.Success)
                 {
                     //接收成功
                     CurrentFinger.fingerId = 0;

@@ -5,7 +5,6 @@ using ZalteTia.DataInfo;
 using ZalteTia.Module.Message;
 using GalaSoft.MvvmLight;
 using ZalteTia.DataInfo.Package.OuputPackage;
-using ZalteTia.DataInfo.Package.InputPackage;
 using System.Threading;
 using ZalteTia.Common;
 using ZalteTia.Views;
@@ -37,9 +36,9 @@ namespace ZalteTia.ViewModel
             checkList.Add("psw", checkPassword);
             checkList.Add("psw2", checkPassword2);
             checkList.Add("Name", CurrentEmployee.CheckName);
-            // The card number is validated only on TTE150, because only that device type reads
+            // The card number is validated only on the IC kind, because only that device type reads
             // cards.
-            if ((byte)ServerType.deviceType == (byte)DeviceType.TTE150)
+            if ((byte)ServerType.deviceType == (byte)DeviceType.IC)
             {
                 checkList.Add("CardID", CurrentEmployee.checkCardNum);
             }
@@ -48,7 +47,7 @@ namespace ZalteTia.ViewModel
             password1 = info.password;
             password2 = info.password;
             OldPassword = password1;
-            if ((byte)ServerType.deviceType == (byte)DeviceType.TTE160)
+            if ((byte)ServerType.deviceType == (byte)DeviceType.FINGER)
             {
                 Memo = "请录入指纹";
             }
@@ -61,13 +60,13 @@ namespace ZalteTia.ViewModel
             _comboPrivilege = !CurrentEmployee.SingleCard;
         }
 
-        protected EmployeeManagement doEmployee = new EmployeeManagement();
+        protected DataInfo.EmployeeManagement doEmployee = new DataInfo.EmployeeManagement();
 
         public virtual bool showReaderCard
         {
             get
             {
-                return ((byte)ServerType.deviceType == (byte)DeviceType.TTE150);
+                return ((byte)ServerType.deviceType == (byte)DeviceType.IC);
             }
         }
 
@@ -75,7 +74,7 @@ namespace ZalteTia.ViewModel
         {
             get
             {
-                return ((byte)ServerType.deviceType == (byte)DeviceType.TTE160);
+                return ((byte)ServerType.deviceType == (byte)DeviceType.FINGER);
             }
         }
 
@@ -330,8 +329,11 @@ namespace ZalteTia.ViewModel
                 Memo = "读取中,剩余" + (10 - new TimeSpan(DateTime.Now.Ticks - s.Ticks).Seconds) + "秒";
             }
 
-            // The Memo is always set to "读取失败" after the loop, even when a card ID arrived.
-            Memo = "读取失败";
+            // "读取失败" is shown only when no card ID arrived, as in ChangeCardIDViewModel.
+            if (this.CardID.IsNullOrWhiteSpace())
+            {
+                Memo = "读取失败";
+            }
             NotReadingCardID = true;
         }
 

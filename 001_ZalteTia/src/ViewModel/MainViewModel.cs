@@ -122,16 +122,17 @@ namespace ZalteTia.ViewModel
 
             // MaxEmployees must be set before readDevieInfo is queued, because loadCache uses it
             // to size the waiting dialog.
-            if (ServerType.deviceType == ControlType.CallyCallIII)
+            if (ServerType.deviceType == DeviceType.FINGER)
             {
-                CacheManagement.MaxEmployees = 98;
+                // 89: the fingerprint kind's limit, as written beside MaxEmployees (MaxFingerCount).
+                CacheManagement.MaxEmployees = 89;
 
                 ShowImportExport = false;
-                 
-                 
-                // The grid is rebuilt here so doInitDataGrid sees the device type chosen at login.
-                doInitDataGrid();
             } 
+
+            // The grid is rebuilt after login for every kind, so doInitDataGrid sees the device
+            // type chosen at login (the fingerprint columns, the combo's 人员号 column).
+            doInitDataGrid();
 
             System.Threading.ThreadPool.QueueUserWorkItem(readDevieInfo);
         }
@@ -212,10 +213,10 @@ namespace ZalteTia.ViewModel
         /// </summary>
         bool loadCache()
         { 
-            if (ServerType.deviceType == ControlType.LanlaviaCombo)
+            if (ServerType.deviceType == DeviceType.COMBO)
             {
-                // The count is the expected progress total. With MaxEmployees at 98: 98 + 16 + 32
-                // = 146 steps, and 155 on the combo device with its extra 8 + 1.
+                // The count is the expected progress total: MaxEmployees + 16 + 32 steps, plus
+                // the combo device's extra 8 + 1.
                 showWaiting(CacheManagement.MaxEmployees + 16 + 32 + 8 + 1);
             }
             else
@@ -260,7 +261,7 @@ namespace ZalteTia.ViewModel
         {
             get
             {
-                return ServerType.deviceType == ControlType.LanlaviaCombo;
+                return ServerType.deviceType == DeviceType.COMBO;
             }
         }
 
@@ -502,7 +503,7 @@ namespace ZalteTia.ViewModel
                     {
                         // 检测指纹存在
                         if (ComManagement.Instance.SendReuqest<CmdAck>(new CheckFingerData(i, info.personId)) ==
-                            CmdAck.Euova_ERROR_OK)
+                            CmdAck.Success)
                         {
                             // 读取指纹数据
                             FingerData data = new FingerData();
@@ -583,7 +584,7 @@ namespace ZalteTia.ViewModel
                 if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     SaveDataCollection collection = new SaveDataCollection();
-                    if (ServerType.deviceType == ControlType.LanlaviaCombo)
+                    if (ServerType.deviceType == DeviceType.COMBO)
                     {
                         System.Threading.ThreadPool.QueueUserWorkItem(doSaveComboData, dlg.FileName);
                     }
@@ -683,7 +684,7 @@ namespace ZalteTia.ViewModel
                     SaveDataCollection ss = null;
                     // The file is read as the type that matches the connected device, so a combo
                     // file gives the fingerprint and admin-card data.
-                    if (ServerType.deviceType == ControlType.LanlaviaCombo)
+                    if (ServerType.deviceType == DeviceType.COMBO)
                     {
                         ss = serHelper.DeSerialize<ComboSaveDataCollection>(dlg.FileName);
                     }
@@ -883,7 +884,8 @@ public string Test
         {
             try
             {
-                System.Diagnostics.Process.Start(System.IO.Path.Combine(HelpPath , "联动系统-门禁管理使用说明.doc"));
+                // On .NET (Core) Process.Start opens a document only through the shell.
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(System.IO.Path.Combine(HelpPath , "联动系统-门禁管理使用说明.doc")) { UseShellExecute = true });
             }
             catch (Exception e)
             {
@@ -947,7 +949,7 @@ public string Test
 
             // Extra columns depend on the device type chosen at login: finger number and finger
             // name for one, person number for the combo.
-            if (ServerType.deviceType == ControlType.CallyCallIII)
+            if (ServerType.deviceType == DeviceType.FINGER)
             {
                 MainGrid.Columns.Add(new System.Windows.Controls.DataGridTextColumn()
                 {
@@ -966,7 +968,7 @@ public string Test
                     }
                 });
             }
-            else if (ServerType.deviceType == ControlType.LanlaviaCombo)
+            else if (ServerType.deviceType == DeviceType.COMBO)
             {
                 MainGrid.Columns.Add(new System.Windows.Controls.DataGridTextColumn()
                 {
@@ -1043,7 +1045,7 @@ public string Test
                     }
                     
                     //读取事件只有跨字节了 
-                    if (ServerType.deviceType == ControlType.LanlaviaCombo)
+                    if (ServerType.deviceType == DeviceType.COMBO)
                     {
                         totalCount = totalCount / 8;
                     }

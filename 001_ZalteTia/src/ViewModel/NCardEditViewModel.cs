@@ -180,7 +180,7 @@ namespace ZalteTia.ViewModel
             }
         }
 
-        EmployeeManagement doEmployee = new EmployeeManagement();
+        DataInfo.EmployeeManagement doEmployee = new DataInfo.EmployeeManagement();
 
         private void doSave()
         {

@@ -32,7 +32,7 @@ namespace ZalteTia.ViewModel
             }
         }
 
-        EmployeeManagement doEmployee = new EmployeeManagement();
+        DataInfo.EmployeeManagement doEmployee = new DataInfo.EmployeeManagement();
         /// <summary>
         /// Members added or removed in this dialog. The two lists never hold the same person, and
         /// each member's nGruop list is updated from them only after a successful save.

@@ -14,7 +14,6 @@ using System.IO;
 using System.Windows.Documents;
 using ZalteTia.Module.Message;
 using UMessageBox = ZalteTia.Module.Message.UserMessageBox;
-using CommonLibrary;
 using System.Windows.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
@@ -32,7 +31,7 @@ namespace ZalteTia.ViewModel
         {
             // The management object depends on the connected device type, and it decides what
             // GenerateDataInfo returns for a new group.
-            if (ServerType.deviceType == ServerType.MIANIDevice)
+            if (ServerType.deviceType == DeviceType.COMBO)
             {
                 doGroup = new ComboPriGroupManagement();
             }

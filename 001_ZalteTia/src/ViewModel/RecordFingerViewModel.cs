@@ -147,7 +147,7 @@ namespace ZalteTia.ViewModel
                     return;
 
                 var ack = ComManagement.Instance.SendReuqest<CmdAck>(new DeleteFingerID(CurrentFinger.fingerId));
-                if (ack == CmdAck.ACK_SUCCESS)
+                if (ack == CmdAck.Success)
                 {
                     // The local slot is cleared only after the reader acknowledges the delete, so
                     // a failed delete leaves the list as it was.
@@ -197,7 +197,7 @@ namespace ZalteTia.ViewModel
             }
         }
 
-        EmployeeManagement doEmployee = new EmployeeManagement();
+        DataInfo.EmployeeManagement doEmployee = new DataInfo.EmployeeManagement();
         protected bool readerFinger;
         public ObservableCollection<Finger> fingerList { get; private set; }
       
@@ -275,7 +275,7 @@ namespace ZalteTia.ViewModel
         protected virtual void handleResult()
         {
             // The card id is cast to a byte, so only its low 8 bits are sent to the reader.
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new BindingFinger(fingerId, (byte)CurrentEmployee.CardId, CurrentFinger.fingerAssign)) == CmdAck.ACK_SUCCESS)
+            if (ComManagement.Instance.SendReuqest<CmdAck>(new BindingFinger(fingerId, (byte)CurrentEmployee.CardId, CurrentFinger.fingerAssign)) == CmdAck.Success)
             {
                 CurrentFinger.fingerId = fingerId;
                 ids.Add(fingerId);
@@ -352,7 +352,7 @@ namespace ZalteTia.ViewModel
 
 
         private RelayCommand _saveCommand;
-        private EmployeeManagement em = new EmployeeManagement();
+        private DataInfo.EmployeeManagement em = new DataInfo.EmployeeManagement();
         public RelayCommand SaveCommand
         {
             get

@@ -4,7 +4,6 @@ using System.Windows;
 using SysaniaCommon;
 using ZalteTia.Common.CustomControl;
 using ZalteTia.Module;
-using ZalteTia.DataInfo.Model;
 using ZalteTia.Common;
 using GalaSoft.MvvmLight.Command;
 using ZalteTia.Module.Message;

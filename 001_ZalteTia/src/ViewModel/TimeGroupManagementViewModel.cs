@@ -12,7 +12,6 @@ using Convert = System.Convert;
 using System.Net.NetworkInformation;
 using System.IO;
 using UMessageBox = ZalteTia.Module.Message.UserMessageBox;
-using CommonLibrary;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 

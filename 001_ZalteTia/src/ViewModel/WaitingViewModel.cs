@@ -2,7 +2,6 @@ using ZalteTia.Common;
 using System.Windows;
 using ZalteTia.Views;
 using System.Windows.Controls;
-using CommonLibrary;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows.Threading;
 using ZalteTia.Module.Message;
