@@ -13,37 +13,5 @@ namespace ZalteTia.Views
         {
             this.InitializeComponent();
         }
-
-        void IWindow.Show()
-        {
-            this.Show();
-        }
-
-        void IWindow.Close()
-        {
-            this.Close();
-        }
-
-        bool IWindow.Activate()
-        {
-            return this.Activate();
-        }
-
-        object IWindow.DataContext
-        {
-            get
-            {
-                return this.DataContext;
-            }
-            set
-            {
-                this.DataContext = value;
-            }
-        }
-
-        bool? IWindow.ShowDialog()
-        {
-            return this.ShowDialog();
-        }
     }
 }

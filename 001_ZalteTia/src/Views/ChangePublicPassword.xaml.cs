@@ -34,37 +34,5 @@ namespace ZalteTia.Views
             ((WindowViewModelBase)this.DataContext).password2 = ((PasswordBox)sender).Password;
         }
         #endregion
-
-        void IWindow.Show()
-        {
-            this.Show();
-        }
-
-        void IWindow.Close()
-        {
-            this.Close();
-        }
-
-        bool IWindow.Activate()
-        {
-            return this.Activate();
-        }
-
-        object IWindow.DataContext
-        {
-            get
-            {
-                return this.DataContext;
-            }
-            set
-            {
-                this.DataContext = value;
-            }
-        }
-
-        bool? IWindow.ShowDialog()
-        {
-            return this.ShowDialog();
-        }
     }
 }
