@@ -59,6 +59,15 @@ namespace ZalteTia.Tests
         }
 
         [Fact]
+        public void InitialsFollowARename()
+        {
+            var person = new PrivilegeInfo { Name = "王小明" };
+            Assert.Equal("WXM", person.zjm);
+            person.Name = "李晓明";
+            Assert.Equal("LXM", person.zjm);
+        }
+
+        [Fact]
         public void SettingSurvivesAFreshRead()
         {
             string key = "test" + Guid.NewGuid().ToString("N");

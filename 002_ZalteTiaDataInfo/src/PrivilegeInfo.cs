@@ -119,17 +119,14 @@ namespace ZalteTia.DataInfo
         public string Name { get; set; }
 
         /// <summary>
-        /// Computed from Name once and then kept, so renaming after the first read does not refresh
-        /// it. Null while Name is blank.
+        /// Computed from the current Name on each read, so a rename shows at once. Null while Name
+        /// is blank.
         /// </summary>
         public string zjm
         {
             get
             {
-                if (string.IsNullOrWhiteSpace(_zjm) && !string.IsNullOrWhiteSpace(Name))
-                {
-                    _zjm = ZJM.HZToPYSimple(Name);
-                }
+                _zjm = string.IsNullOrWhiteSpace(Name) ? null : ZJM.HZToPYSimple(Name);
 
                 return _zjm;
             }

@@ -225,7 +225,8 @@ namespace ZalteTia.ViewModel
                         //不一致的询问用户是否要用文件中的记录覆盖设备中的记录
                         if (confirmInfo(string.Format("文件中的{0}与系统中的{0}不一致，是否用文件中的信息覆盖系统中的信息？", pinfo.Name)))
                         {
-                            //修改
+                            //修改，沿用系统中该人员的位置
+                            pinfo.Sid = oldinfo.Sid;
                             oldinfo = pinfo;
                             if (!oldinfo.Edit())
                             {
@@ -244,7 +245,11 @@ namespace ZalteTia.ViewModel
                         isok = false;
                         break;
                     }
-                    //增加
+                    //增加，位置已被占用时换一个空位置
+                    if (doEmployee.haveSameSID(pinfo.Sid))
+                    {
+                        pinfo.Sid = doEmployee.getNewSid(0);
+                    }
                     if (!pinfo.Add())
                     {
                         isok = false;

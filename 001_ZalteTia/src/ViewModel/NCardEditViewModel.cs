@@ -132,7 +132,7 @@ namespace ZalteTia.ViewModel
         void getEmployee()
         {
             var ce = doShowDialog<ChooseEmployeeViewModel>(new object[] { allList });
-            if (ce != null)
+            if (ce != null && ce.Current != null)
                 Person = ce.Current;
         }
 

@@ -156,13 +156,15 @@ namespace ZalteTia.ViewModel
                     UserMessageBox.Error("每个组合至少由2名以上成员组成","错误");
                     return;
                 }
-                // personList is replaced by SelectedList before haveSameGroup runs, so the
-                // duplicate check compares the members as they will be saved.
+                // personList is replaced by SelectedList and the count copied before haveSameGroup
+                // runs, so the duplicate check compares the group as it will be saved.
                 CurrentGroup.personList.Clear();
                 foreach(ComboPrivilegeInfo empoyee in SelectedList)
                 {
                     CurrentGroup.personList.Add(empoyee);
                 }
+                // Narrowing to byte. Values above 255 wrap around, for example 256 becomes 0.
+                CurrentGroup.CardsCount = (byte)CardsCount;
 
                 if (CurrentGroup.haveSameGroup())
                 {
@@ -171,8 +173,6 @@ namespace ZalteTia.ViewModel
                 }
 
 
-                // Narrowing to byte. Values above 255 wrap around, for example 256 becomes 0.
-                CurrentGroup.CardsCount = (byte)CardsCount;
                 if (AddNew)
                 {
                     MakeChange = CurrentGroup.Add();

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading;
+using System.Windows.Data;
 using ZalteTia.Views;
 using ZalteTia.DataInfo.Package.OuputPackage;
 using ZalteTia.Module.Message;
@@ -92,11 +93,13 @@ namespace ZalteTia.ViewModel
         }
 
         /// <summary>
-        /// Picks the first unassigned finger in list order; leaves CurrentFinger unchanged when
-        /// none is free.
+        /// Redraws the list, since Finger raises no change notification and a slot may have just
+        /// been captured or deleted, then picks the first unassigned finger in list order; leaves
+        /// CurrentFinger unchanged when none is free.
         /// </summary>
         protected void setCurrentFinger()
         {
+            InvokeWaitOnUIDispatcher(() => CollectionViewSource.GetDefaultView(fingerList).Refresh());
             foreach (Finger item in fingerList)
             {
                 if (!item.bAssign)
