@@ -19,6 +19,7 @@ namespace ZalteTia.ViewModel
         #region Constructor  
 
         private bool isLogining;
+        private readonly object loginLock = new object();
 
         /// <summary>
         /// Listens for the bool connection-state message. True shows "连接中" and false shows "断开". A
@@ -71,15 +72,16 @@ namespace ZalteTia.ViewModel
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread. The isLogining check and set stop two reconnects from
-        /// overlapping. isLogining is cleared only at the end of readDevieInfo, which this method
-        /// queues.
+        /// Runs on a thread-pool thread. The isLogining check and set, taken together under a lock,
+        /// stop two reconnects from overlapping. isLogining is cleared only at the end of
+        /// readDevieInfo, which this method queues.
         /// </summary>
         private void reConnect(object obj)
         {
-            if (!isLogining)
+            bool start;
+            lock (loginLock) { start = !isLogining; isLogining = true; }
+            if (start)
             { 
-                isLogining = true; 
                 ShowPicture = true; 
 
                 // Clears the shown events and eventLoaded, so the next refresh reads events from
@@ -532,6 +534,7 @@ namespace ZalteTia.ViewModel
 
                             if (readError)
                             {
+                                closeWaiting();
                                 showMsg(string.Format("人员{0}({1},手指：{2}，获取失败！)", info.Name, info.Sid, EnumToString.GetName((FingerAssign)i)));
                                 
                                 // One failed finger ends the whole export and writes no file.
@@ -841,9 +844,10 @@ public string Test
                     return;
                 }
 
-                // Filters the cached events only and sends no device request. The comparisons are
-                // strict on both ends.
-                var query = from info in CacheManagement.Instance.EventList where info.eventTime.Ticks > startTime.Ticks && info.eventTime.Ticks < endTime.Ticks select info;
+                // Filters the cached events only and sends no device request. Both ends are
+                // included, so events at midnight of the start day and in the end day's last
+                // second are kept.
+                var query = from info in CacheManagement.Instance.EventList where info.eventTime.Ticks >= startTime.Ticks && info.eventTime.Ticks <= endTime.Ticks select info;
 
                 _dataList.Clear();
                 if(query != null)

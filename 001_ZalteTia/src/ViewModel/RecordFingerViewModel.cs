@@ -70,6 +70,12 @@ namespace ZalteTia.ViewModel
                 return;
             }
 
+            if (CurrentFinger == null)
+            {
+                UserMessageBox.Info("请先选择手指", "系统信息");
+                return;
+            }
+
             // Overwriting a finger that already holds a print needs the user's confirmation first.
             if (CurrentFinger.bAssign)
             {
@@ -302,11 +308,12 @@ namespace ZalteTia.ViewModel
 
                 RemoteInfoString = "请在60秒内录入指纹";
 
+                // Set before the read is queued, so a quick reply that clears it is not undone;
+                // the loop checks it once per second, so waiting stops at most about one second
+                // after getCarID clears it.
+                readerFinger = true;
                 System.Threading.ThreadPool.QueueUserWorkItem(getCarID);
                 DateTime start = System.DateTime.Now;
-                // Set after the read is queued; the loop checks it once per second, so waiting
-                // stops at most about one second after getCarID clears it.
-                readerFinger = true;
                 //60秒超时,超时退出;
                 while (readerFinger
                     && new TimeSpan(System.DateTime.Now.Ticks - start.Ticks).TotalSeconds < 60

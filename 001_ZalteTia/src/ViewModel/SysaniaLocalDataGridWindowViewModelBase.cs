@@ -90,15 +90,16 @@ namespace ZalteTia.ViewModel
                     {
                         _dataList.AddRange(tem);
                     }
+
+                    // Only a chosen file is downloaded; a cancelled dialog sends nothing. A
+                    // download starts only when at least one row is present.
+                    if (_dataList.Count > 0)
+                    {
+                        // The download runs on a pool thread so the UI stays responsive. It must
+                        // reach the UI only through the dispatcher helpers below.
+                        ThreadPool.QueueUserWorkItem(doDownladData);
+                    }
                 }
-            }
-            // This runs after the dialog closes even when it was cancelled, so any rows already in
-            // the grid are sent again. A download starts only when at least one row is present.
-            if (_dataList.Count > 0)
-            {
-                // The download runs on a pool thread so the UI stays responsive. It must reach the
-                // UI only through the dispatcher helpers below.
-                ThreadPool.QueueUserWorkItem(doDownladData);
             }
 
         }
