@@ -85,6 +85,7 @@ namespace ZalteTia.Tests
             Controller.Login(kind);
             PrivilegeInfo p = AddPerson("张三", card);
             Controller.Reload();
+            Assert.True(Cache.loadCache()); // a second load without reConnect keeps what was read
             Assert.True(Cache.Employees.Values.Single().Compare(p));
 
             PrivilegeInfo back = Cache.Employees.Values.Single();
@@ -102,6 +103,12 @@ namespace ZalteTia.Tests
             Assert.True(Cache.Employees.Values.Single().delete());
             Controller.Reload();
             Assert.Empty(Cache.Employees);
+
+            // A write that fails (no port) leaves the person on its old card.
+            PrivilegeInfo kept = AddPerson("王五", card);
+            ComManagement.Instance.CurrentPort = "/dev/ttyNone";
+            Assert.False(kept.replaceNewCard(newCard));
+            Assert.Equal(card, kept.CardId);
         }
 
         [Fact]
@@ -386,6 +393,13 @@ namespace ZalteTia.Tests
             stray.CardId = 20001;
             stray.Sid = 50;
             Assert.True(stray.Add());
+            if (kind == "combo")
+            {
+                NCardGroupInfo strayGroup = new NGroupManagement().GenerateDataInfo();
+                strayGroup.sid = 5;
+                strayGroup.personList.Add((ComboPrivilegeInfo)stray);
+                Assert.True(strayGroup.Add());
+            }
             SaveDataCollection file = kind == "combo" ? serializer.DeSerialize<ComboSaveDataCollection>(path) : serializer.DeSerialize<SaveDataCollection>(path);
             File.Delete(path);
             Assert.True(file.downloadData());

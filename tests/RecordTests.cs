@@ -72,8 +72,9 @@ namespace ZalteTia.Tests
         [Fact]
         public void FingerPersonFrameKeepsCardAndFingers()
         {
-            var info = Fill(new FingerPrivilegeInfo(), 9, 200, "指纹");
+            var info = Fill(new FingerPrivilegeInfo(), 9, 200, "欧阳指纹人员Li");
             var blank = new FingerPrivilegeInfo();
+            Assert.False(blank.haveFinger);
             blank.parseData(new byte[65]);
             Array.Copy(blank.fingerIDs, info.fingerIDs, 10);
             info.fingerIDs[2].fingerId = 17;
@@ -89,7 +90,7 @@ namespace ZalteTia.Tests
         [Fact]
         public void ComboPersonFrameKeepsPersonIdCardAndFingerBits()
         {
-            var info = Fill(new ComboPrivilegeInfo(), 4, 0xA0B0C0D0, "组合");
+            var info = Fill(new ComboPrivilegeInfo(), 4, 0xA0B0C0D0, "欧阳组合人员Li");
             info.personId = 4;
             var blank = new ComboPrivilegeInfo();
             blank.parseData(new byte[65]);

@@ -170,16 +170,17 @@ namespace ZalteTia.DataInfo
         /// </summary>
         public bool loadCache()
         {
-            // Lists are cleared even when LoadFinished is already true, so a second call without
-            // reConnect leaves them empty but still returns true.
+            // Lists are cleared and read again only while LoadFinished is false, so a second call
+            // without reConnect keeps what the first one loaded.
             comerror = false;
-            TimeGroupList.Clear();
-            PriGroupList.Clear();
-            Employees.Clear();
-            nGroupList.Clear();
 
             if (!LoadFinished)
             {
+                TimeGroupList.Clear();
+                PriGroupList.Clear();
+                Employees.Clear();
+                nGroupList.Clear();
+
                 // Key 255 holds a default time group, so lookups for the device's "no time group"
                 // id still resolve.
                 TimeGroupList.Add(255, new TimeGroup());
@@ -240,14 +241,20 @@ namespace ZalteTia.DataInfo
                 if (ServerType.deviceType == DeviceType.COMBO)
                 {
                     nCard = ComManagement.Instance.SendReuqest<NCardInfo>(new ReadNCard());
-                    // The N-card group loop does not check comerror, so a failure here still ends
-                    // with LoadFinished set.
+                    if (comerror)
+                    {
+                        return false;
+                    }
                     for (int i = 0; i < CacheManagement.MaxNCardGroup; i++)
                     {
                         NCardGroupInfo pg = ComManagement.Instance.SendReuqest<NCardGroupInfo>(new ReadNCardGroup((byte)i));
                         if (pg != null)
                         {
                             nGroupList.Add(pg);
+                        }
+                        if (comerror)
+                        {
+                            return false;
                         }
                     }      
                 }

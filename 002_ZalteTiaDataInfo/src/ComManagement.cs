@@ -128,22 +128,27 @@ namespace ZalteTia.DataInfo
 
                         if (receive.Length >= dataLenth)
                         {
-                            if (this.CurrentRequest != null)
+                            // Taken with SendReuqest's lock, so a reply is handed to the request
+                            // that is current for the whole of its handling.
+                            lock (_lockCom)
                             {
-                                //是否有余留数据
-                                if (receive.Length > dataLenth)
+                                if (this.CurrentRequest != null)
                                 {
-                                    byte[] bs = new byte[dataLenth];
-                                    Array.Copy(receive, 0, bs, 0, dataLenth);
-                                    this.CurrentRequest.handleResult(bs);//因为之前的数据可能会有丢失，所以调用时只传递关注的数据
+                                    //是否有余留数据
+                                    if (receive.Length > dataLenth)
+                                    {
+                                        byte[] bs = new byte[dataLenth];
+                                        Array.Copy(receive, 0, bs, 0, dataLenth);
+                                        this.CurrentRequest.handleResult(bs);//因为之前的数据可能会有丢失，所以调用时只传递关注的数据
+                                    }
+                                    else
+                                    {
+                                        this.CurrentRequest.handleResult(receive);//因为之前的数据可能会有丢失，所以调用时只传递关注的数据
+                                    }
+                                    // Releases the SendReuqest caller only after handleResult has
+                                    // stored resultData.
+                                    _signal.Set(); //数据处理完毕后放行
                                 }
-                                else
-                                {
-                                    this.CurrentRequest.handleResult(receive);//因为之前的数据可能会有丢失，所以调用时只传递关注的数据
-                                }
-                                // Releases the SendReuqest caller only after handleResult has
-                                // stored resultData.
-                                _signal.Set(); //数据处理完毕后放行
                             }
 
                             //第一次一律会有冗余数据，所以第一次处理数据后设第1次数据为false，后续数据对应等处理完后打开，如果超时，认为出错，丢弃数据
@@ -259,9 +264,6 @@ namespace ZalteTia.DataInfo
                 open();
                 try
                 {
-                    // The signal and the leftover buffer are reset before writing, so a late reply
-                    // to an earlier request cannot complete this one.
-                    _signal.Reset();
                     ThreadPool.QueueUserWorkItem(SendRequestMessage, package.RequestName);
 
                     byte[] b = package.generateFrameData();
@@ -269,9 +271,16 @@ namespace ZalteTia.DataInfo
                     // The login frame is masked in the log so the admin password is not written
                     // out.
                     Logger.Debug(string.Format("{0}{1}{2}", package.RequestName, Environment.NewLine, package is ValidAdminPassword ? "******" : BitConverter.ToString(b).Replace("-"," ")));
-                    this.CurrentRequest = package;
-                    this.tempData = null;
-                    this.tempDataLenth = 0;
+                    // The signal, the current request and the leftover buffer change together
+                    // under the receive handler's lock before writing, and a timed-out request is
+                    // dropped below, so a late reply to an earlier request cannot complete this one.
+                    lock (_lockCom)
+                    {
+                        _signal.Reset();
+                        this.CurrentRequest = package;
+                        this.tempData = null;
+                        this.tempDataLenth = 0;
+                    }
                     if (b != null && b.Length > 0)
                     {
                         serPort.Write(b, 0, b.Length);
@@ -286,6 +295,10 @@ namespace ZalteTia.DataInfo
                     else
                     {
                         Logger.Debug("=========================超时================================");
+                        lock (_lockCom)
+                        {
+                            this.CurrentRequest = null;
+                        }
                     }
                     
                 }
@@ -301,6 +314,10 @@ namespace ZalteTia.DataInfo
 
         public void Dispose()
         {
+            if (this.timer != null)
+            {
+                this.timer.Dispose();
+            }
             this.Stop();
             if (this.serPort != null)
             {

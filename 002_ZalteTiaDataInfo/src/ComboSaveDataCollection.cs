@@ -36,10 +36,10 @@ namespace ZalteTia.DataInfo
             if (base.downloadData())
             {
                 CmdAck numberCardResult = CmdAck.Success;
-                foreach (var item in this.ncardGroupList)
+                foreach (var item in CacheManagement.Instance.nGroupList)
                 {
-                    // Deletes on the device the groups that are about to be written, so re-adding
-                    // them does not collide.
+                    // Deletes on the device every cached group, so none outside the new list stays
+                    // and re-adding the new ones does not collide.
                     numberCardResult = ComManagement.Instance.SendReuqest<CmdAck>(new DeleteNGroup(item.sid));
                     if (numberCardResult!= CmdAck.Success)
                     {

@@ -24,7 +24,7 @@ namespace ZalteTia.DataInfo
         {
             // Returns 0 for null or short input. All-0xff, which marks an empty slot, also reads
             // as 0.
-            if (data == null || data.Length <= 4 || startIndex > data.Length - 4)
+            if (data == null || data.Length < 4 || startIndex > data.Length - 4)
             {
                 return 0;
             }

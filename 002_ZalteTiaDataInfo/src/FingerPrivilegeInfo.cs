@@ -19,11 +19,11 @@ namespace ZalteTia.DataInfo
         {
             get
             {
-                // This assumes every slot has been filled by parseData; a slot that was never
-                // filled is still null.
+                // A slot that was never filled (a new holder that parseData has not read) is
+                // still null and counts as no print.
                 foreach (Finger fingerID in fingerIDs)
                 {
-                    if (fingerID.bAssign)
+                    if (fingerID != null && fingerID.bAssign)
                     {
                         return true;
                     }
@@ -51,9 +51,9 @@ namespace ZalteTia.DataInfo
             //姓名
             try
             {
-                // A name is read only when its length is 1-19 bytes, which keeps it inside bytes
-                // 8-27.
-                if (data[7] > 0 && data[7] < 20)
+                // A name is read only when its length is 1-20 bytes, which keeps it inside bytes
+                // 8-27, the 20 bytes CheckName allows.
+                if (data[7] > 0 && data[7] <= 20)
                 {
                     Name = Encoding.UTF8.GetString(data, 8, data[7]);
                 }

@@ -500,6 +500,8 @@ namespace ZalteTia.DataInfo
                 }
                 return true;
             }
+            // A refused or failed write leaves the record on its old number.
+            CardId = oldID;
             return false;
         }
     }

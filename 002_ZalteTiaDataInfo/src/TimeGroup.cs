@@ -168,7 +168,7 @@ namespace ZalteTia.DataInfo
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return sid.GetHashCode();
         }
 
         #endregion

@@ -77,9 +77,9 @@ namespace ZalteTia.DataInfo
             {
                 CardId = CommonHandler.ByteArrayToUIntTo(data, 50);
                 personId = (byte)(CommonHandler.ByteArrayToUIntTo(data, 3));
-                // The name is read only for a length byte of 1 to 19; otherwise Name keeps its
-                // previous value.
-                if (data[7] > 0 && data[7] < 20)
+                // The name is read only for a length byte of 1 to 20 (bytes 8-27, as CheckName
+                // allows); otherwise Name keeps its previous value.
+                if (data[7] > 0 && data[7] <= 20)
                 {
                     Name = Encoding.UTF8.GetString(data, 8, data[7]);
                 }
@@ -151,12 +151,14 @@ namespace ZalteTia.DataInfo
         }
         public override bool replaceNewCard(uint newID)
         {
-            // CardId changes before Edit, so it keeps newID even when Edit fails.
+            // CardId changes before Edit and goes back to the old number when Edit fails.
+            uint oldID = CardId;
             CardId = newID;
             if(Edit())
             {
                 return true;
             }
+            CardId = oldID;
             return false;
         }
         /// <summary>

@@ -17,12 +17,12 @@ namespace ZalteTia.DataInfo
         }
 
         /// <summary>
-        /// Only a 96-byte frame starting with 0xA7 is parsed. Any other frame leaves every field at
-        /// its default. A null array throws here.
+        /// Only a 96-byte frame starting with 0xA7 is parsed. Any other frame, an empty one (null)
+        /// included, leaves every field at its default.
         /// </summary>
         protected virtual void parseData(byte[] data)
         {
-            if (data[0] == 0xa7 && data.Length == 96)
+            if (data != null && data.Length == 96 && data[0] == 0xa7)
             {
                 // This keys the employee cache by personId, while the card ID is used as the key
                 // in the event classes.
