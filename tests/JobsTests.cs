@@ -189,7 +189,7 @@ namespace ZalteTia.Tests
         {
             Controller.Login("combo");
             var people = AddGroupMembers();
-            // NCardEditViewModel save, then ChangeModelViewModel save with N+1 chosen
+            // NCardEditViewModel save, then ChangeComboModeViewModel save with N+1 chosen
             NCardInfo nCard = Cache.nCard.Clone<NCardInfo>();
             nCard.person = people[0];
             nCard.personList = new List<ComboPrivilegeInfo>(people.Skip(1));
@@ -286,7 +286,7 @@ namespace ZalteTia.Tests
         {
             var device = Controller.Login("finger");
             var p = (FingerPrivilegeInfo)AddPerson("张三", 1);
-            // RecordFingerViewModel.getCarID / handleResult, then the person is saved
+            // RecordFingerViewModel.getFingerID / handleResult, then the person is saved
             FingerResult capture = Controller.Reader<FingerResult>(new ReadFingerID(), () => device.Finger(5));
             Assert.Equal(5, capture.fingerId);
             Assert.Equal((byte)FingerHolderType.FH_NULL, capture.holdBy);

@@ -149,20 +149,20 @@ namespace ZalteTia.ViewModel
             }
         }
 
-        private void getCarID(object obj)
+        private void getCardID(object obj)
         {
             CardID = ComManagement.Instance.SendReuqest<string>(new ReadCardID());
         }
 
         /// <summary>
-        /// Runs on a pool thread. It polls once per second for up to 10 seconds while getCarID
+        /// Runs on a pool thread. It polls once per second for up to 10 seconds while getCardID
         /// waits on the reader in a separate thread, so the timeout does not depend on the reader
         /// returning.
         /// </summary>
         private void readId(object obj)
         {
             Memo = "请在10秒内刷卡"; 
-            ThreadPool.QueueUserWorkItem(getCarID);
+            ThreadPool.QueueUserWorkItem(getCardID);
             var start = DateTime.Now; 
             // TimeSpan.Seconds is only the seconds component, which is fine here because the wait
             // never reaches a full minute.
@@ -176,7 +176,7 @@ namespace ZalteTia.ViewModel
                 Memo = "读取失败"; 
             }
             // The read button is turned back on after both success and timeout; a late result from
-            // getCarID can still fill CardID after this point.
+            // getCardID can still fill CardID after this point.
             NotReadingCardID = true; 
         }
 

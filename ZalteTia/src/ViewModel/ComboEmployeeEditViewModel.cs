@@ -92,18 +92,18 @@ namespace ZalteTia.ViewModel
                         // The finger slot (m.Key, cast to byte) is selected for this person before
                         // its data blocks are sent. Any failed ack stops the loop while the record
                         // stays saved and the cache is kept.
-                        if ((int)ComManagement.Instance.SendReuqest<CmdAck>(new WriteFingerID((byte)m.Key,
-                            currentCombo.personId)) == (int)CmdAck.Success)
+                        if (ComManagement.Instance.SendReuqest<CmdAck>(new WriteFingerID((byte)m.Key,
+                            currentCombo.personId)) == CmdAck.Success)
                         {
                             // Each cached template is sent as four 128-byte blocks, so m.Value
                             // must hold at least 512 bytes or Array.Copy throws. Block i = 2
                             // copies bytes 256 to 383.
                             for (byte i = 0; i < 4; ++i)
                             {
-                                byte[] temp = new byte[128];
-                                Array.Copy(m.Value, i * 128, temp, 0, 128);
-                                if ((int)ComManagement.Instance.SendReuqest<CmdAck>(
-                                    new WriteFingerData(i, temp)) != (int)CmdAck.Success)
+                                byte[] block = new byte[128];
+                                Array.Copy(m.Value, i * 128, block, 0, 128);
+                                if (ComManagement.Instance.SendReuqest<CmdAck>(
+                                    new WriteFingerData(i, block)) != CmdAck.Success)
                                 {
                                     UserMessageBox.Info("下载指纹失败", "系统信息");
                                     return;

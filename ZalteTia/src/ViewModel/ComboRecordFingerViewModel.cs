@@ -16,7 +16,7 @@ namespace ZalteTia.ViewModel
             : base(info)
         {
         }
-        ComboPrivilegeInfo comInfo
+        ComboPrivilegeInfo comboInfo
         {
             get
             {
@@ -28,15 +28,15 @@ namespace ZalteTia.ViewModel
         {
             // 512 bytes, read as 4 chunks of 128 bytes. Chunk i goes to offset i*128, so the
             // offsets are 0, 128, 256 and 384.
-            byte[] fingerByte = new byte[256 * 2];
+            byte[] fingerByte = new byte[512];
             //读取返回的指纹信息时需要分片读取，每次读取128字节指纹数据
             bool bfail = false;
             for (byte i = 0; i < 4; i++)
             {
                 byte[] result = ComManagement.Instance.SendReuqest<byte[]>(new ReadFingerData(i));
-                // 256 / 2 = 128, the size of one chunk. A chunk that is null or a different length
+                // 128 bytes is the size of one chunk. A chunk that is null or a different length
                 // marks the whole read as failed.
-                if (result != null && result.Length == 256 / 2)
+                if (result != null && result.Length == 128)
                 {
                     Array.Copy(result, 0, fingerByte, i * 128, 128);
                 }
@@ -59,13 +59,13 @@ namespace ZalteTia.ViewModel
 
             //组合权限不发送下载指纹给门禁，而是缓存所有的指纹数据。
             //只有点下载的时候，才会将对应的指纹分配信息发送
-            if (comInfo.cacheFingerData.ContainsKey(CurrentFinger.FingerAssignInt))
+            if (comboInfo.cacheFingerData.ContainsKey(CurrentFinger.FingerAssignInt))
             {
-                comInfo.cacheFingerData[CurrentFinger.FingerAssignInt] = fingerByte;
+                comboInfo.cacheFingerData[CurrentFinger.FingerAssignInt] = fingerByte;
             }
             else
             {
-                comInfo.cacheFingerData.Add(CurrentFinger.FingerAssignInt, fingerByte);
+                comboInfo.cacheFingerData.Add(CurrentFinger.FingerAssignInt, fingerByte);
             }
            
 
@@ -79,13 +79,13 @@ namespace ZalteTia.ViewModel
 
                 // A template that is still only cached is dropped locally. Otherwise a delete is
                 // sent to the device, and fingerId is cleared only if the device returns OK.
-                if (comInfo.cacheFingerData.ContainsKey(CurrentFinger.FingerAssignInt))
+                if (comboInfo.cacheFingerData.ContainsKey(CurrentFinger.FingerAssignInt))
                 {
-                    comInfo.cacheFingerData.Remove(CurrentFinger.FingerAssignInt);
+                    comboInfo.cacheFingerData.Remove(CurrentFinger.FingerAssignInt);
                     CurrentFinger.fingerId = 0;
                     setCurrentFinger();
                 }
-                else if (ComManagement.Instance.SendReuqest<CmdAck>(new DeleteComboFingerID(CurrentFinger.FingerAssignInt,comInfo.personId)) == CmdAck.Success)
+                else if (ComManagement.Instance.SendReuqest<CmdAck>(new DeleteComboFingerID(CurrentFinger.FingerAssignInt,comboInfo.personId)) == CmdAck.Success)
                 {
                     //接收成功
                     CurrentFinger.fingerId = 0;

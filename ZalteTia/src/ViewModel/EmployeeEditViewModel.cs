@@ -38,7 +38,7 @@ namespace ZalteTia.ViewModel
             checkList.Add("Name", CurrentEmployee.CheckName);
             // The card number is validated only on the IC kind, because only that device type reads
             // cards.
-            if ((byte)ServerType.deviceType == (byte)DeviceType.IC)
+            if (ServerType.deviceType == DeviceType.IC)
             {
                 checkList.Add("CardID", CurrentEmployee.checkCardNum);
             }
@@ -47,7 +47,7 @@ namespace ZalteTia.ViewModel
             password1 = info.password;
             password2 = info.password;
             OldPassword = password1;
-            if ((byte)ServerType.deviceType == (byte)DeviceType.FINGER)
+            if (ServerType.deviceType == DeviceType.FINGER)
             {
                 Memo = "请录入指纹";
             }
@@ -66,7 +66,7 @@ namespace ZalteTia.ViewModel
         {
             get
             {
-                return ((byte)ServerType.deviceType == (byte)DeviceType.IC);
+                return (ServerType.deviceType == DeviceType.IC);
             }
         }
 
@@ -74,7 +74,7 @@ namespace ZalteTia.ViewModel
         {
             get
             {
-                return ((byte)ServerType.deviceType == (byte)DeviceType.FINGER);
+                return (ServerType.deviceType == DeviceType.FINGER);
             }
         }
 
@@ -307,19 +307,19 @@ namespace ZalteTia.ViewModel
             }
         }
 
-        void getCarID(object obj)
+        void getCardID(object obj)
         {
             this.CardID = ComManagement.Instance.SendReuqest<string>(new ReadCardID());
         }
 
         /// <summary>
-        /// Runs on a pool thread. It polls every second for up to 10 seconds while getCarID waits
+        /// Runs on a pool thread. It polls every second for up to 10 seconds while getCardID waits
         /// for the reader on another thread.
         /// </summary>
         private void readId(object obj)
         {
             Memo = "请在10秒内刷卡";
-            System.Threading.ThreadPool.QueueUserWorkItem(getCarID);
+            System.Threading.ThreadPool.QueueUserWorkItem(getCardID);
             DateTime s = DateTime.Now;
             // TimeSpan.Seconds is only the seconds component, not the total elapsed time. The
             // value never reaches 60 here, because the loop ends by 10.
@@ -340,10 +340,10 @@ namespace ZalteTia.ViewModel
         protected virtual void doReadingFinger()
         {
             if (fingerInfo != null)
-                rv = doShowDialog<RecordFingerViewModel>(new object[] { fingerInfo });
+                recordFinger = doShowDialog<RecordFingerViewModel>(new object[] { fingerInfo });
         }
 
-        RecordFingerViewModel rv;
+        RecordFingerViewModel recordFinger;
 
         private void doReading()
         {
@@ -433,9 +433,9 @@ namespace ZalteTia.ViewModel
         /// </summary>
         public override void Close()
         {
-            if (fingerInfo != null && rv != null && !MakeChange)
+            if (fingerInfo != null && recordFinger != null && !MakeChange)
             {
-                foreach (var id in rv.ids)
+                foreach (var id in recordFinger.ids)
                 {
                     if (id > 0)
                         ComManagement.Instance.SendReuqest<CmdAck>(new DeleteFingerID(id));

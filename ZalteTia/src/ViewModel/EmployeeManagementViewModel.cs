@@ -197,7 +197,7 @@ namespace ZalteTia.ViewModel
         /// failed Add or Edit stops the loop. Rows are matched on the key the cache uses: personId
         /// on the combo kind, CardId on the others.
         /// </summary>
-        protected override void doDownladData(object obj1)
+        protected override void doDownloadData(object obj)
         {
             bool isok = true;
             showWaiting(_dataList.Count);
@@ -257,7 +257,7 @@ namespace ZalteTia.ViewModel
                     }
                 }
             }
-            closeWaitting();
+            closeWaiting();
             if (!isok)
             {
                 showErrorMsg("下载过程出现错误，请重试!");

@@ -49,14 +49,14 @@ namespace ZalteTia.ViewModel
         private delegate void showMsgDelegate(bool exit, string msg);
 
         #region 方法
-        private void doExport()
+        private void closeWindowsAndOfferSave()
         {
             // 关闭其他窗口
-            foreach (var wnd in System.Windows.Application.Current.Windows)
+            foreach (System.Windows.Window wnd in System.Windows.Application.Current.Windows)
             {
-                if (((System.Windows.Window)wnd).Title != this.Title)
+                if (wnd.Title != this.Title)
                 {
-                    ((System.Windows.Window)wnd).Close();
+                    wnd.Close();
                 }
             }
 
@@ -74,7 +74,7 @@ namespace ZalteTia.ViewModel
         /// <summary>
         /// Runs on a thread-pool thread. The isLogining check and set, taken together under a lock,
         /// stop two reconnects from overlapping. isLogining is cleared only at the end of
-        /// readDevieInfo, which this method queues.
+        /// readDeviceInfo, which this method queues.
         /// </summary>
         private void reConnect(object obj)
         {
@@ -91,7 +91,7 @@ namespace ZalteTia.ViewModel
                 this.CanWait = false;
                 // Other windows are closed and unsaved records offered for export before the login
                 // dialog appears. Both calls wait on the UI thread, so they finish in that order.
-                InvokeWaitOnUIDispatcher(this.doExport); 
+                InvokeWaitOnUIDispatcher(this.closeWindowsAndOfferSave); 
 
                 // 登录界面是阻塞的
                 InvokeWaitOnUIDispatcher(() => doShowDialog<LoginViewModel>());
@@ -99,7 +99,7 @@ namespace ZalteTia.ViewModel
                 // The cache reconnects only after the login dialog has returned.
                 CacheManagement.Instance.reConnect();
 
-                System.Threading.ThreadPool.QueueUserWorkItem(readDevieInfo);
+                System.Threading.ThreadPool.QueueUserWorkItem(readDeviceInfo);
             } 
 
         }
@@ -122,7 +122,7 @@ namespace ZalteTia.ViewModel
             isLogining = true; 
             doShowDialog<LoginViewModel>();
 
-            // MaxEmployees must be set before readDevieInfo is queued, because loadCache uses it
+            // MaxEmployees must be set before readDeviceInfo is queued, because loadCache uses it
             // to size the waiting dialog.
             if (ServerType.deviceType == DeviceType.FINGER)
             {
@@ -136,7 +136,7 @@ namespace ZalteTia.ViewModel
             // type chosen at login (the fingerprint columns, the combo's 人员号 column).
             doInitDataGrid();
 
-            System.Threading.ThreadPool.QueueUserWorkItem(readDevieInfo);
+            System.Threading.ThreadPool.QueueUserWorkItem(readDeviceInfo);
         }
          
 
@@ -164,10 +164,10 @@ namespace ZalteTia.ViewModel
         /// loads rights data. It clears isLogining at the end, which lets the disconnect handler
         /// reconnect again.
         /// </summary>
-        void readDevieInfo(object obj)
+        void readDeviceInfo(object obj)
         { 
             // 设置设备时间
-            var time = ComManagement.Instance.SendReuqest<CmdAck>(new WriteDeviceTime()); 
+            ComManagement.Instance.SendReuqest<CmdAck>(new WriteDeviceTime()); 
             // 获取设备初始状态
             DevInfo = ComManagement.Instance.SendReuqest<DeviceInfo>(new ReadDeviceInfo());
             // Version and device time are read only when device info came back. With null DevInfo
@@ -217,13 +217,14 @@ namespace ZalteTia.ViewModel
         { 
             if (ServerType.deviceType == DeviceType.COMBO)
             {
-                // The count is the expected progress total: MaxEmployees + 16 + 32 steps, plus
-                // the combo device's extra 8 + 1.
-                showWaiting(CacheManagement.MaxEmployees + 16 + 32 + 8 + 1);
+                // The count is the expected progress total: MaxEmployees + MaxTimeGroup +
+                // MaxPrivilegeGroup steps, plus the combo device's extra MaxNCardGroup + 1.
+                showWaiting(CacheManagement.MaxEmployees + CacheManagement.MaxTimeGroup + CacheManagement.MaxPrivilegeGroup
+                    + CacheManagement.MaxNCardGroup + 1);
             }
             else
             {
-                showWaiting(CacheManagement.MaxEmployees + 16 + 32);
+                showWaiting(CacheManagement.MaxEmployees + CacheManagement.MaxTimeGroup + CacheManagement.MaxPrivilegeGroup);
             }
             var result = CacheManagement.Instance.loadCache();  
             closeWaiting();
@@ -256,7 +257,7 @@ namespace ZalteTia.ViewModel
 
         #region 复合机
         /// <summary>
-        /// The admin-card commands depend on this. It is raised by name in readDevieInfo after
+        /// The admin-card commands depend on this. It is raised by name in readDeviceInfo after
         /// login.
         /// </summary>
         public bool showNCard
@@ -313,11 +314,11 @@ namespace ZalteTia.ViewModel
         {
             get
             {
-                return _timeGroupCommand ?? (_timeGroupCommand = new RelayCommand(dotimeGroup));
+                return _timeGroupCommand ?? (_timeGroupCommand = new RelayCommand(doTimeGroup));
             }
         }
 
-        private void dotimeGroup()
+        private void doTimeGroup()
         {
             doShowDialog<TimeGroupManagementViewModel>();
         }
@@ -330,11 +331,11 @@ namespace ZalteTia.ViewModel
             get
             {
                 return _privilegeGroupCommand ?? (_privilegeGroupCommand
-                    = new RelayCommand(doPrivielgeGroup));
+                    = new RelayCommand(doPrivilegeGroup));
             }
         }
 
-        private void doPrivielgeGroup()
+        private void doPrivilegeGroup()
         {
             doShowDialog<PrivilegeGroupManagementViewModel>();
         }
@@ -366,7 +367,7 @@ namespace ZalteTia.ViewModel
 
         private void doNCardGroup()
         {
-            doShowDialog<NGroupManagementViewMode>();
+            doShowDialog<NGroupManagementViewModel>();
         }
 
         private RelayCommand _deleteRecordCommand;
@@ -413,7 +414,7 @@ namespace ZalteTia.ViewModel
 
         void doChangeComboMode()
         {
-            doShowDialog<ChangeModelViewModel>();
+            doShowDialog<ChangeComboModeViewModel>();
         }
 
         private RelayCommand _changeAdminPasswordCommand;
@@ -485,7 +486,7 @@ namespace ZalteTia.ViewModel
         /// </summary>
         void doSaveComboData(object obj)
         {
-            string dd = obj as string;
+            string fileName = obj as string;
             showWaiting(0);
 
             ComboSaveDataCollection collection = new ComboSaveDataCollection();
@@ -562,7 +563,7 @@ namespace ZalteTia.ViewModel
              
             closeWaiting();
 
-            if (serHelper.Serialize(dd, collection))
+            if (serHelper.Serialize(fileName, collection))
             {
                 showMsg("导出成功", true);
             }
@@ -684,21 +685,21 @@ namespace ZalteTia.ViewModel
                 dlg.Filter = FileFilter;
                 if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    SaveDataCollection ss = null;
+                    SaveDataCollection collection = null;
                     // The file is read as the type that matches the connected device, so a combo
                     // file gives the fingerprint and admin-card data.
                     if (ServerType.deviceType == DeviceType.COMBO)
                     {
-                        ss = serHelper.DeSerialize<ComboSaveDataCollection>(dlg.FileName);
+                        collection = serHelper.DeSerialize<ComboSaveDataCollection>(dlg.FileName);
                     }
                     else
                     {
-                        ss = serHelper.DeSerialize<SaveDataCollection>(dlg.FileName);
+                        collection = serHelper.DeSerialize<SaveDataCollection>(dlg.FileName);
                     }
                     // A file that cannot be read shows an error and nothing is sent to the device.
-                    if (ss != null)
+                    if (collection != null)
                     {
-                        System.Threading.ThreadPool.QueueUserWorkItem(downloadAll, ss);
+                        System.Threading.ThreadPool.QueueUserWorkItem(downloadAll, collection);
                     }
                     else
                         UserMessageBox.Error("读取失败", "错误");
@@ -793,7 +794,7 @@ public string Test
             get
             {
                 return _showConditionCommand ?? (_showConditionCommand
-                    = new RelayCommand(doShowIcon));
+                    = new RelayCommand(doShowCondition));
             }
         }
 
@@ -808,7 +809,7 @@ public string Test
             }
         }
          
-        void doShowIcon()
+        void doShowCondition()
         {
             ShowIcon = false;
         }
@@ -829,8 +830,6 @@ public string Test
             if (times != null && times.Length == 2)
             {
                 var startTime = times[0].Date;
-
-                var dtpicker = MainGrid.FindName("start");
                 // The end date is pushed to the last second of that day. An end of 2024-03-05
                 // becomes 2024-03-05 23:59:59.
                 var endTime = times[1].Date.AddDays(1).AddSeconds(-1);

@@ -41,7 +41,7 @@ namespace ZalteTia.ViewModel
         public const string BurningNewVoice = "烧写新版语音";
         public const string LedSetting = "烧写Led数据";
         public const string UpgradeFirmware = "固件升级";
-        public const string EidtExpandOutput = "编辑自定义扩展输出";
+        public const string EditExpandOutput = "编辑自定义扩展输出";
 
         public const string Help = "帮助";
         public const string Instruction = "使用说明";

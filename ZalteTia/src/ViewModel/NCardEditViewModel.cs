@@ -106,7 +106,7 @@ namespace ZalteTia.ViewModel
                     // The fixed person cannot also be a group member, so they are removed from the
                     // group. That also adds them back to the candidates, which the next line
                     // undoes.
-                    removeSelectedGroup(value);
+                    removeEmployeeFromGroup(value);
                     if (EmployeeWithNoSinglePrivielgeList.Contains(value))
                         EmployeeWithNoSinglePrivielgeList.Remove(value);
 
@@ -226,7 +226,7 @@ namespace ZalteTia.ViewModel
         /// Reverses AddEmployeeToGroup and is just as safe to repeat. It is also used when someone
         /// becomes the fixed person.
         /// </summary>
-        void removeSelectedGroup(ComboPrivilegeInfo curentEmployee)
+        void removeEmployeeFromGroup(ComboPrivilegeInfo curentEmployee)
         {
             if (SelectedList.Contains(curentEmployee))
                 SelectedList.Remove(curentEmployee);
@@ -261,7 +261,7 @@ namespace ZalteTia.ViewModel
                 UserMessageBox.Info("请选择一个人员", "系统信息");
                 return;
             }
-            removeSelectedGroup(currentEmployee);
+            removeEmployeeFromGroup(currentEmployee);
         }
 
         RelayCommand<ComboPrivilegeInfo> _addEmployee;

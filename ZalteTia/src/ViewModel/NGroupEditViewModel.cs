@@ -71,13 +71,13 @@ namespace ZalteTia.ViewModel
             SelectedTimeGroup = CurrentGroup.TimeGroup;
         }
 
-        public NGroupEditViewModel(NCardGroupInfo group, bool baddnew)
+        public NGroupEditViewModel(NCardGroupInfo group, bool addNew)
         {
 
             
             // Editing a clone means a cancelled dialog leaves the group in the grid unchanged.
             CurrentGroup = group.Clone<NCardGroupInfo>();
-            AddNew = baddnew;
+            AddNew = addNew;
             // The collections must exist before initInfo runs, because it fills them.
             EmployeeWithNoSinglePrivielgeList = new System.Collections.ObjectModel.ObservableCollection<ComboPrivilegeInfo>();
             SelectedList = new System.Collections.ObjectModel.ObservableCollection<ComboPrivilegeInfo>();
@@ -237,7 +237,7 @@ namespace ZalteTia.ViewModel
             }
         }
 
-        void removeSelectedGroup(ComboPrivilegeInfo curentEmployee)
+        void removeEmployeeFromGroup(ComboPrivilegeInfo curentEmployee)
         {
             if (SelectedList.Contains(curentEmployee))
             {
@@ -274,7 +274,7 @@ namespace ZalteTia.ViewModel
                 UserMessageBox.Info("请选择一个人员", "系统信息");
                 return;
             }
-            removeSelectedGroup(currentEmployee);
+            removeEmployeeFromGroup(currentEmployee);
         }
 
         RelayCommand<ComboPrivilegeInfo> _addEmployee;

@@ -14,10 +14,10 @@ namespace ZalteTia.ViewModel
     /// </summary>
     public class PrivilegeGroupEditViewModel : ChildWindowViewModelBase<PrivilegeGroupEdit>
     {
-        public PrivilegeGroupEditViewModel(PrivilegeGroup group, bool baddnew)
+        public PrivilegeGroupEditViewModel(PrivilegeGroup group, bool addNew)
         {
             CurrentGroup = group.Clone<PrivilegeGroup>();
-            AddNew = baddnew;
+            AddNew = addNew;
             EmployeeWithNoSinglePrivielgeList = new System.Collections.ObjectModel.ObservableCollection<PrivilegeInfo>();
             SelectedList = new System.Collections.ObjectModel.ObservableCollection<PrivilegeInfo>();
             TimeList = new List<TimeGroup>();
@@ -199,7 +199,7 @@ namespace ZalteTia.ViewModel
             }
         }
 
-        void removeSelectedGroup(PrivilegeInfo curentEmployee)
+        void removeEmployeeFromGroup(PrivilegeInfo curentEmployee)
         {
             if (SelectedList.Contains(curentEmployee))
             {
@@ -236,7 +236,7 @@ namespace ZalteTia.ViewModel
                 UserMessageBox.Info("请选择一个人员", "系统信息");
                 return;
             }
-            removeSelectedGroup(currentEmployee);
+            removeEmployeeFromGroup(currentEmployee);
         }
 
         RelayCommand<PrivilegeInfo> _addEmployee;

@@ -59,7 +59,7 @@ namespace ZalteTia.ViewModel
         {
             get
             {
-                return 32;
+                return CacheManagement.MaxPrivilegeGroup;
             }
         }
         /// <summary>
@@ -207,13 +207,13 @@ namespace ZalteTia.ViewModel
             get { return "组合权限 (*.pg)|*.pg"; }
         }
 
-        protected override void doDownladData(object obj1)
+        protected override void doDownloadData(object obj)
         {
             bool isok = true;
             showWaiting(_dataList.Count);
             foreach (var info in _dataList)
             {
-                var pinfo = info as PrivilegeGroup; ;
+                var pinfo = info as PrivilegeGroup;
                 if (pinfo == null)
                 {
                     isok = false;
@@ -272,9 +272,9 @@ namespace ZalteTia.ViewModel
                 else
                 {
                     //没有该记录,此时要判断用户是否达到了设备的权限上限
-                    if (CacheManagement.Instance.PriGroupList.Count >= 32)
+                    if (CacheManagement.Instance.PriGroupList.Count >= MaxGroup)
                     {
-                        showErrorMsg(string.Format("组合权限数量已经达到上限，不能增加。"));
+                        showErrorMsg("组合权限数量已经达到上限，不能增加。");
                         isok = false;
                         break;
                     }
@@ -286,7 +286,7 @@ namespace ZalteTia.ViewModel
                     }
                 }
             }
-            closeWaitting();
+            closeWaiting();
             if (!isok)
             {
                 showErrorMsg("下载过程出现错误，请重试!");

@@ -151,8 +151,7 @@ namespace ZalteTia.ViewModel
               
                 // Only a finger that already holds a print can be deleted; otherwise the command
                 // does nothing.
-                var result = UserMessageBox.Confirm(string.Format("确认要删除{0}的指纹吗？", EnumToString.GetName(CurrentFinger.fingerAssign)), "系统信息");
-                if (!result)
+                if (!UserMessageBox.Confirm(string.Format("确认要删除{0}的指纹吗？", EnumToString.GetName(CurrentFinger.fingerAssign)), "系统信息"))
                     return;
 
                 var ack = ComManagement.Instance.SendReuqest<CmdAck>(new DeleteFingerID(CurrentFinger.fingerId));
@@ -207,14 +206,14 @@ namespace ZalteTia.ViewModel
         }
 
         DataInfo.EmployeeManagement doEmployee = new DataInfo.EmployeeManagement();
-        protected bool readerFinger;
+        protected bool readingFinger;
         public ObservableCollection<Finger> fingerList { get; private set; }
       
         /// <summary>
-        /// Runs on its own pool thread while readId counts down; clearing readerFinger is what ends
+        /// Runs on its own pool thread while readId counts down; clearing readingFinger is what ends
         /// readId's wait loop early.
         /// </summary>
-        protected virtual void getCarID(object obj)
+        protected virtual void getFingerID(object obj)
         {
             showResult = true;
             if (CurrentEmployee != null)
@@ -230,7 +229,7 @@ namespace ZalteTia.ViewModel
                     {
                         if (ack.holdBy == (byte)FingerHolderType.FH_DEVICE)
                         {
-                            readerFinger = false;
+                            readingFinger = false;
                             // A print held by the device is a privilege print and is refused
                             // before any binding is tried.
                             InvokeWaitOnUIDispatcher(() =>
@@ -242,7 +241,7 @@ namespace ZalteTia.ViewModel
                         }
                         if (ack.holdBy == (byte)FingerHolderType.FH_USER)
                         {
-                            readerFinger = false;
+                            readingFinger = false;
                             // Looked up off the UI thread; the dialog only shows the result.
                             var result = em.getEmployeeByFingerId(fingerId);
                             InvokeWaitOnUIDispatcher(() =>
@@ -270,7 +269,7 @@ namespace ZalteTia.ViewModel
                 }
 
                 // Ends readId's wait whatever the outcome, including a null reply from the reader.
-                readerFinger = false;
+                readingFinger = false;
             }
 
         }
@@ -297,7 +296,7 @@ namespace ZalteTia.ViewModel
         }
 
         /// <summary>
-        /// Shows the countdown while getCarID waits on the reader. The result is judged only from
+        /// Shows the countdown while getFingerID waits on the reader. The result is judged only from
         /// fingerId and showResult after the loop ends.
         /// </summary>
         protected virtual void readId(object obj)
@@ -310,12 +309,12 @@ namespace ZalteTia.ViewModel
 
                 // Set before the read is queued, so a quick reply that clears it is not undone;
                 // the loop checks it once per second, so waiting stops at most about one second
-                // after getCarID clears it.
-                readerFinger = true;
-                System.Threading.ThreadPool.QueueUserWorkItem(getCarID);
+                // after getFingerID clears it.
+                readingFinger = true;
+                System.Threading.ThreadPool.QueueUserWorkItem(getFingerID);
                 DateTime start = System.DateTime.Now;
                 //60秒超时,超时退出;
-                while (readerFinger
+                while (readingFinger
                     && new TimeSpan(System.DateTime.Now.Ticks - start.Ticks).TotalSeconds < 60
 
 
@@ -326,7 +325,7 @@ namespace ZalteTia.ViewModel
                     RemoteInfoString = "等待录入中,剩余" + (60 - (int)new TimeSpan(System.DateTime.Now.Ticks - start.Ticks).TotalSeconds) + "秒";
 
                 }
-                readerFinger = false;
+                readingFinger = false;
 
 
                 if (showResult)
@@ -384,7 +383,7 @@ namespace ZalteTia.ViewModel
         public override void Close()
         {
             // While the reader is still capturing, the dialog refuses to close.
-            if (readerFinger)
+            if (readingFinger)
             {
                 UserMessageBox.Error("正在集采指纹,请稍等...","错误");
                 return;

@@ -80,15 +80,15 @@ namespace ZalteTia.ViewModel
                 {
                     // The file is read as a plain List<object>, so whatever element types it holds
                     // go straight into the grid.
-                    List<object> tem = serHelper.DeSerialize<List<object>>(dialog.FileName);
+                    List<object> rows = serHelper.DeSerialize<List<object>>(dialog.FileName);
 
                     // The grid is cleared before the null check, so a file that deserializes to
                     // null leaves the grid empty rather than keeping the old rows.
                     _dataList.Clear();
 
-                    if (tem != null)
+                    if (rows != null)
                     {
-                        _dataList.AddRange(tem);
+                        _dataList.AddRange(rows);
                     }
 
                     // Only a chosen file is downloaded; a cancelled dialog sends nothing. A
@@ -97,7 +97,7 @@ namespace ZalteTia.ViewModel
                     {
                         // The download runs on a pool thread so the UI stays responsive. It must
                         // reach the UI only through the dispatcher helpers below.
-                        ThreadPool.QueueUserWorkItem(doDownladData);
+                        ThreadPool.QueueUserWorkItem(doDownloadData);
                     }
                 }
             }
@@ -159,7 +159,7 @@ namespace ZalteTia.ViewModel
         /// 从门禁机下载数据函数
         /// </summary>
        /// <param name="obj"></param>
-        protected abstract void doDownladData(object obj);
+        protected abstract void doDownloadData(object obj);
         /// <summary>
         /// 从门禁机下载数据
         /// </summary>
@@ -182,7 +182,7 @@ namespace ZalteTia.ViewModel
             // Same rule as import: with no rows, no download is queued.
             if (_dataList.Count >0)
             {
-                ThreadPool.QueueUserWorkItem(doDownladData);
+                ThreadPool.QueueUserWorkItem(doDownloadData);
             }
             
         }
@@ -198,7 +198,7 @@ namespace ZalteTia.ViewModel
             // from the download thread.
             this.InvokeOnUIDispatcher(() => doShowWindow<WaitingViewModel>(count));
         }
-        protected void closeWaitting()
+        protected void closeWaiting()
         {
             // The waiting window closes when it receives a NotificationMessage<bool> carrying
             // false.

@@ -12,10 +12,10 @@ namespace ZalteTia.ViewModel
     /// </summary>
     public class TimeGroupEditViewModel : ChildWindowViewModelBase<EditTimeGroup>
     {
-        public TimeGroupEditViewModel(TimeGroup group, bool bAddnew)
+        public TimeGroupEditViewModel(TimeGroup group, bool addNew)
         {
             CurrentGroup = group.Clone<TimeGroup>();
-            AddNew = bAddnew;
+            AddNew = addNew;
 
             // Registers CheckGroupValid under "verifyGroup", so its result shows up in hasError
             // and Error.

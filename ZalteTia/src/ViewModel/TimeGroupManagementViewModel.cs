@@ -22,7 +22,7 @@ namespace ZalteTia.ViewModel
     /// </summary>
     public class TimeGroupManagementViewModel : SysaniaLocalDataGridWindowViewModelBase<Views.TimeGroupManagement>
     {
-        DataInfo.TimeGroupManagement doTime = new DataInfo.TimeGroupManagement();
+        DataInfo.TimeGroupManagement doTimeGroup = new DataInfo.TimeGroupManagement();
         public TimeGroupManagementViewModel()
             : base("时段管理")
         {
@@ -32,7 +32,7 @@ namespace ZalteTia.ViewModel
         /// <summary>
         /// 获取最大时段数量
         /// </summary>
-        public int MaxTimeGroup { get { return 16; } }
+        public int MaxTimeGroup { get { return CacheManagement.MaxTimeGroup; } }
 
         #region 命令处理函数
         /// <summary>
@@ -57,7 +57,7 @@ namespace ZalteTia.ViewModel
             // blocks the add.
             if (CacheManagement.Instance.TimeGroupList.Count < MaxTimeGroup + 1)
             {
-                return doShowDialog<TimeGroupEditViewModel>(doTime.GenerateDataInfo(), true).MakeChange;
+                return doShowDialog<TimeGroupEditViewModel>(doTimeGroup.GenerateDataInfo(), true).MakeChange;
             }
             else
             {
@@ -89,7 +89,7 @@ namespace ZalteTia.ViewModel
                         }
                         else
                         {
-                            UserMessageBox.Error(string.Format("删除失败"), "错误");
+                            UserMessageBox.Error("删除失败", "错误");
                         }
                     }
                 }
@@ -151,7 +151,7 @@ namespace ZalteTia.ViewModel
             foreach (var t in CacheManagement.Instance.TimeGroupList.Values)
             {
                 // sid 255 is excluded from the grid, so it can never be selected for edit or
-                // delete here, and it is not part of the list that doDownladData writes to the
+                // delete here, and it is not part of the list that doDownloadData writes to the
                 // controller.
                 if (t.sid != 255)
                 {
@@ -190,7 +190,7 @@ namespace ZalteTia.ViewModel
         /// Writes every row currently in the grid to the controller, one record at a time; the
         /// first failed Add or Edit stops the loop, and rows already written stay written.
         /// </summary>
-        protected override void doDownladData(object obj1)
+        protected override void doDownloadData(object obj)
         {
             bool isok = true;
             // The waiting dialog is sized to the row count, so it must be opened before the loop
@@ -198,7 +198,7 @@ namespace ZalteTia.ViewModel
             showWaiting(_dataList.Count);
             foreach(var info in _dataList)
             {
-                var ginfo = info as TimeGroup; ;
+                var ginfo = info as TimeGroup;
                 if(ginfo == null)
                 {
                     isok = false;
@@ -207,7 +207,7 @@ namespace ZalteTia.ViewModel
                 TimeGroup oldinfo = null; 
                 // Records are matched by sid; when TryGetValue finds nothing, oldinfo stays null
                 // and the row is treated as new.
-                CacheManagement.Instance.TimeGroupList.TryGetValue((int)ginfo.sid, out oldinfo);
+                CacheManagement.Instance.TimeGroupList.TryGetValue(ginfo.sid, out oldinfo);
                 if (oldinfo != null)
                 {
                     //有该记录
@@ -234,9 +234,9 @@ namespace ZalteTia.ViewModel
                 else
                 {
                     //没有该记录,此时要判断用户是否达到了设备的权限上限
-                    if (CacheManagement.Instance.TimeGroupList.Count >= 17)
+                    if (CacheManagement.Instance.TimeGroupList.Count >= MaxTimeGroup + 1)
                     {
-                        showErrorMsg(string.Format("时段组数量已经达到上限，不能增加。"));
+                        showErrorMsg("时段组数量已经达到上限，不能增加。");
                         isok = false;
                         break;
                     }
@@ -248,7 +248,7 @@ namespace ZalteTia.ViewModel
                     }
                 }
             }
-            closeWaitting();
+            closeWaiting();
             if (!isok)
             {
                 showErrorMsg("下载过程出现错误，请重试!");

@@ -12,12 +12,12 @@ namespace ZalteTia.ViewModel
     /// <summary>
     /// 组合模式设置
     /// </summary>
-    public class ChangeModelViewModel : ChildWindowViewModelBase<ChangeComboMode>
+    public class ChangeComboModeViewModel : ChildWindowViewModelBase<ChangeComboMode>
     {
         /// <summary>
         /// 构造函数
         /// </summary>
-        public ChangeModelViewModel():base("设置组合模式")
+        public ChangeComboModeViewModel():base("设置组合模式")
         {
          // The current mode is kept so it can be restored if the device rejects the change. Mode 1
          // selects nModel, mode 2 selects nCombo, and any other value selects combo.

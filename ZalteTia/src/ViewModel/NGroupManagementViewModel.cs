@@ -6,10 +6,10 @@ using ZalteTia.Module.Message;
 
 namespace ZalteTia.ViewModel
 {
-    public class NGroupManagementViewMode : SysaniaLocalDataGridWindowViewModelBase<Views.NGroupManagement>
+    public class NGroupManagementViewModel : SysaniaLocalDataGridWindowViewModelBase<Views.NGroupManagement>
     {
         DataInfo.NGroupManagement doGroup;
-        public NGroupManagementViewMode()
+        public NGroupManagementViewModel()
             : base("任意组合开门管理")
         {
             doGroup = new DataInfo.NGroupManagement();
@@ -24,7 +24,7 @@ namespace ZalteTia.ViewModel
         {
             get
             {
-                return 8;
+                return CacheManagement.MaxNCardGroup;
             }
         }
 
@@ -153,7 +153,7 @@ namespace ZalteTia.ViewModel
             }
         }
 
-        protected override void doDownladData(object obj)
+        protected override void doDownloadData(object obj)
         {
 
         }
