@@ -12,19 +12,19 @@ namespace ZalteTia.Behaviors
         protected override void OnAttached()
         {
             base.OnAttached();
-            InitWindowStyle();
+            AttachClosingHandler();
         }
 
-        public void InitWindowStyle()
+        public void AttachClosingHandler()
         {
             // The handler is never detached.
-            this.AssociatedObject.Closing += new System.ComponentModel.CancelEventHandler(AssociatedObject_Closing);
+            this.AssociatedObject.Closing += AssociatedObject_Closing;
         }
 
         public static readonly DependencyProperty ExitCommandProperty =
             DependencyProperty.Register("ExitCommand",
             typeof(ICommand),
-            typeof(MainWindowCloseBehavior), new PropertyMetadata((PropertyChangedCallback)null));
+            typeof(MainWindowCloseBehavior), new PropertyMetadata(null));
 
         public ICommand ExitCommand
         {
@@ -42,10 +42,8 @@ namespace ZalteTia.Behaviors
                 ExitCommand.Execute(null);
             }
 
-            if (this.AssociatedObject.DataContext is ViewModel.MainViewModel)
+            if (this.AssociatedObject.DataContext is ViewModel.MainViewModel context)
             {
-                ViewModel.MainViewModel context = this.AssociatedObject.DataContext as ViewModel.MainViewModel;
-
                 // Closing is cancelled when CanClose is false; any other DataContext never blocks
                 // closing.
                 e.Cancel = !context.CanClose;

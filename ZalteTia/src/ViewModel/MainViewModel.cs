@@ -1021,7 +1021,7 @@ public string Test
 
 
             CustomeUserControlVisibility = true;
-            CustomeDataTemplate = generateDataTemplate<System.Windows.DataTemplate>(@"/ZalteTia;Component/Views/DataTimeInqueryTemplate.xaml");
+            CustomeDataTemplate = generateDataTemplate<System.Windows.DataTemplate>(@"/ZalteTia;Component/Views/DateQueryTemplate.xaml");
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace ZalteTia.ViewModel
     /// Waiting dialog that counts down pending operations; it closes when any
     /// NotificationMessage&lt;bool&gt; arrives.
     /// </summary>
-    public class MessageWaitingViewModel : ChildWindowViewModelBase<MessageWaitting>
+    public class MessageWaitingViewModel : ChildWindowViewModelBase<MessageWaiting>
     {
         int TotalCount;
 

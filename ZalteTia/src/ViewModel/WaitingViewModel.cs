@@ -12,7 +12,7 @@ namespace ZalteTia.ViewModel
     /// <summary>
     /// 等待窗体的视图模型
     /// </summary>
-   public class WaitingViewModel : ChildWindowViewModelBase<Waitting>
+   public class WaitingViewModel : ChildWindowViewModelBase<Waiting>
    {
        int TotalCount = 0;
        /// <summary>

@@ -4,9 +4,9 @@ using ZalteTia.Common;
 
 namespace ZalteTia.Views
 {
-    public partial class MessageWaitting : Window, IWindow
+    public partial class MessageWaiting : Window, IWindow
     {
-        public MessageWaitting()
+        public MessageWaiting()
         {
             this.InitializeComponent();
         }
