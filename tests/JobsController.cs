@@ -41,7 +41,7 @@ namespace ZalteTia.Tests
 
         public static T Send<T>(OutputPackageBase request)
         {
-            return ComManagement.Instance.SendReuqest<T>(request);
+            return ComManagement.Instance.SendRequest<T>(request);
         }
 
         /// <summary>Reads the rights data again, as after a reconnect.</summary>
@@ -54,7 +54,7 @@ namespace ZalteTia.Tests
         /// <summary>Sends a request that waits on the reader, gives the reader its input once it waits, returns the reply.</summary>
         public static T Reader<T>(OutputPackageBase request, Action input)
         {
-            var reply = Task.Run(() => ComManagement.Instance.SendReuqest<T>(request));
+            var reply = Task.Run(() => ComManagement.Instance.SendRequest<T>(request));
             var until = DateTime.Now.AddSeconds(5);
             while (device.Waiting == null && DateTime.Now < until)
             {

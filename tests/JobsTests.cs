@@ -248,10 +248,10 @@ namespace ZalteTia.Tests
             Cache.reConnect();
             Assert.True(Cache.LoadEventList(info.eventPosition, info.OverLoadFlag));
             Assert.Equal(9, Cache.EventList.Count);
-            Assert.Equal(6, Cache.EventList.Count(e => e.CardHolder != null && e.CardHolder.Name == "张三" && e.RequestString != "验证失败"));
-            Assert.Equal(3, Cache.EventList.Count(e => e.RequestString == "验证失败"));
+            Assert.Equal(6, Cache.EventList.Count(e => e.CardHolder != null && e.CardHolder.Name == "张三" && e.ResultString != "验证失败"));
+            Assert.Equal(3, Cache.EventList.Count(e => e.ResultString == "验证失败"));
             Assert.All(Cache.EventList, e => Assert.InRange(e.eventTime, DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1)));
-            Assert.Equal("开门", Cache.EventList.First(e => e.RequestString != "验证失败").EventName);
+            Assert.Equal("开门", Cache.EventList.First(e => e.ResultString != "验证失败").EventName);
 
             Assert.Equal(CmdAck.Success, Controller.Send<CmdAck>(new DeleteAllEvent()));
             Assert.Equal(0, Controller.Send<DeviceInfo>(new ReadDeviceInfo()).eventPosition);

@@ -188,7 +188,7 @@ namespace ZalteTia.DataInfo
                 for (int i = 0; i < MaxTimeGroup; i++)
                 {
                     // A slot that times out or is empty yields null and is simply skipped.
-                    TimeGroup tg = ComManagement.Instance.SendReuqest<TimeGroup>(new ReadTimeGroup((byte)i));
+                    TimeGroup tg = ComManagement.Instance.SendRequest<TimeGroup>(new ReadTimeGroup((byte)i));
                     if (tg != null)
                     {
                         TimeGroupList.Add(tg.sid, tg);
@@ -200,7 +200,7 @@ namespace ZalteTia.DataInfo
                 }
                 for (int i = 0; i < MaxEmployees; i++)
                 {
-                    PrivilegeInfo pi = ComManagement.Instance.SendReuqest<PrivilegeInfo>(new ReadPrivilege((byte)i));
+                    PrivilegeInfo pi = ComManagement.Instance.SendRequest<PrivilegeInfo>(new ReadPrivilege((byte)i));
                     if (pi != null)
                     {
                         // Duplicate keys throw from Dictionary.Add; the catch drops the later
@@ -228,7 +228,7 @@ namespace ZalteTia.DataInfo
                 }
                 for (int i = 0; i < MaxPrivilegeGroup; i++)
                 {
-                    PrivilegeGroup pg = ComManagement.Instance.SendReuqest<PrivilegeGroup>(new ReadComboGroup((byte)i));
+                    PrivilegeGroup pg = ComManagement.Instance.SendRequest<PrivilegeGroup>(new ReadComboGroup((byte)i));
                     if (pg != null)
                     {
                         PriGroupList.Add(pg);
@@ -240,14 +240,14 @@ namespace ZalteTia.DataInfo
                 }
                 if (ServerType.deviceType == DeviceType.COMBO)
                 {
-                    nCard = ComManagement.Instance.SendReuqest<NCardInfo>(new ReadNCard());
+                    nCard = ComManagement.Instance.SendRequest<NCardInfo>(new ReadNCard());
                     if (comerror)
                     {
                         return false;
                     }
                     for (int i = 0; i < CacheManagement.MaxNCardGroup; i++)
                     {
-                        NCardGroupInfo pg = ComManagement.Instance.SendReuqest<NCardGroupInfo>(new ReadNCardGroup((byte)i));
+                        NCardGroupInfo pg = ComManagement.Instance.SendRequest<NCardGroupInfo>(new ReadNCardGroup((byte)i));
                         if (pg != null)
                         {
                             nGroupList.Add(pg);
@@ -272,7 +272,7 @@ namespace ZalteTia.DataInfo
         /// </summary>
         private void readEvent(int i)
         {
-                                    EventInfo e = ComManagement.Instance.SendReuqest<EventInfo>(new ReadEvent((UInt16)i));
+                                    EventInfo e = ComManagement.Instance.SendRequest<EventInfo>(new ReadEvent((UInt16)i));
                                     if (e != null)
                                     {
                                         EventList.Add(e);
@@ -283,7 +283,7 @@ namespace ZalteTia.DataInfo
         /// </summary>
         private void readComboEvent(int i, int count)
         {
-            List<EventInfo> evls = ComManagement.Instance.SendReuqest<List<EventInfo>>(new ReadComboEvent(i, count));
+            List<EventInfo> evls = ComManagement.Instance.SendRequest<List<EventInfo>>(new ReadComboEvent(i, count));
             if (evls != null)
             {
                 EventList.AddRange(evls);

@@ -21,7 +21,7 @@ namespace ZalteTia.DataInfo
 
         private readonly object _lockCom = new object();
         private string _currentPort = null;
-        private int tempDataLenth = 0;
+        private int tempDataLength = 0;
         private byte[] tempData = null;
 
         private OutputPackageBase CurrentRequest = null;
@@ -31,7 +31,7 @@ namespace ZalteTia.DataInfo
         /// Prefers the port saved under "defaultCom" when that port exists, otherwise takes the
         /// first port found. With no ports, CurrentPort stays null.
         /// </summary>
-        private void intComList()
+        private void initComList()
         {
             SerPortList = SerialPort.GetPortNames();
             if (SerPortList != null && SerPortList.Length != 0)
@@ -72,7 +72,7 @@ namespace ZalteTia.DataInfo
         public bool IsBusy { get; private set; }
         private ComManagement()
         {
-            intComList();
+            initComList();
             this.serPort.BaudRate = 57600;
             this.serPort.DataBits = 8;
             this.serPort.Parity = Parity.Even;
@@ -102,19 +102,19 @@ namespace ZalteTia.DataInfo
                     if (receiveNum > 0)
                     {
                         //开辟一个新空间，大小为新收到的数据数加余下来的数据数
-                        byte[] receive = new byte[receiveNum + tempDataLenth];
+                        byte[] receive = new byte[receiveNum + tempDataLength];
 
                         //如果有余留数据，将他放在新空间的最前面
-                        if (tempDataLenth > 0 && tempData != null && tempData.Length > 0)
+                        if (tempDataLength > 0 && tempData != null && tempData.Length > 0)
                         {
-                            Array.Copy(tempData, 0, receive, 0, tempDataLenth);
+                            Array.Copy(tempData, 0, receive, 0, tempDataLength);
                         }
-                        port.Read(receive, tempDataLenth, receiveNum);
+                        port.Read(receive, tempDataLength, receiveNum);
 
-                        int dataLenth = 0;
+                        int dataLength = 0;
                         if (receive.Length > 1)
                         {
-                            dataLenth = receive[1] + 3;
+                            dataLength = receive[1] + 3;
                         }
                         else if (receive.Length == 1)
                         {
@@ -122,46 +122,46 @@ namespace ZalteTia.DataInfo
                             // data arrives.
                             this.tempData = new byte[1];
                             tempData[0] = receive[0];
-                            this.tempDataLenth = 1;
+                            this.tempDataLength = 1;
                             return;
                         }
 
-                        if (receive.Length >= dataLenth)
+                        if (receive.Length >= dataLength)
                         {
-                            // Taken with SendReuqest's lock, so a reply is handed to the request
+                            // Taken with SendRequest's lock, so a reply is handed to the request
                             // that is current for the whole of its handling.
                             lock (_lockCom)
                             {
                                 if (this.CurrentRequest != null)
                                 {
                                     //是否有余留数据
-                                    if (receive.Length > dataLenth)
+                                    if (receive.Length > dataLength)
                                     {
-                                        byte[] bs = new byte[dataLenth];
-                                        Array.Copy(receive, 0, bs, 0, dataLenth);
+                                        byte[] bs = new byte[dataLength];
+                                        Array.Copy(receive, 0, bs, 0, dataLength);
                                         this.CurrentRequest.handleResult(bs);//因为之前的数据可能会有丢失，所以调用时只传递关注的数据
                                     }
                                     else
                                     {
                                         this.CurrentRequest.handleResult(receive);//因为之前的数据可能会有丢失，所以调用时只传递关注的数据
                                     }
-                                    // Releases the SendReuqest caller only after handleResult has
+                                    // Releases the SendRequest caller only after handleResult has
                                     // stored resultData.
                                     _signal.Set(); //数据处理完毕后放行
                                 }
                             }
 
                             //第一次一律会有冗余数据，所以第一次处理数据后设第1次数据为false，后续数据对应等处理完后打开，如果超时，认为出错，丢弃数据
-                            this.tempDataLenth = receive.Length - dataLenth;
-                            if (this.tempDataLenth > 0)
+                            this.tempDataLength = receive.Length - dataLength;
+                            if (this.tempDataLength > 0)
                             {
-                                this.tempData = new byte[this.tempDataLenth];
-                                Array.Copy(receive, dataLenth, this.tempData, 0, this.tempDataLenth);
+                                this.tempData = new byte[this.tempDataLength];
+                                Array.Copy(receive, dataLength, this.tempData, 0, this.tempDataLength);
                             }
                         }
                         else
                         {
-                            this.tempDataLenth = receive.Length;
+                            this.tempDataLength = receive.Length;
                             this.tempData = receive;
                         }
                     }
@@ -213,7 +213,7 @@ namespace ZalteTia.DataInfo
         {
             this.serPort.DataReceived -= serPort_DataReceived;
         }
-        private void sendNotifity()
+        private void sendNotify()
         {
             Messenger.Default.Send<bool>(IsOpen);
         }
@@ -224,7 +224,7 @@ namespace ZalteTia.DataInfo
             if (_lastStatus != IsOpen)
             {
                 _lastStatus = IsOpen;
-                sendNotifity();
+                sendNotify();
             }
         }
 
@@ -238,8 +238,7 @@ namespace ZalteTia.DataInfo
                 this.Start();
                 if (IsOpen)
                 {
-                    ValidAdminPassword package = new ValidAdminPassword(psw);
-                    bool b = SendReuqest<Boolean>(package);
+                    bool b = SendRequest<Boolean>(new ValidAdminPassword(psw));
                     if (b && timer == null)
                     {
                         timer = new Timer(this.checkConnection, null, 0, 2000);
@@ -257,7 +256,7 @@ namespace ZalteTia.DataInfo
         /// Returns default(T) on timeout, on a null result or on an exception. Requests must not
         /// overlap, because only one CurrentRequest and one signal exist.
         /// </summary>
-        public T SendReuqest<T>(OutputPackageBase package)
+        public T SendRequest<T>(OutputPackageBase package)
         {
             if (package != null)
             {
@@ -279,7 +278,7 @@ namespace ZalteTia.DataInfo
                         _signal.Reset();
                         this.CurrentRequest = package;
                         this.tempData = null;
-                        this.tempDataLenth = 0;
+                        this.tempDataLength = 0;
                     }
                     if (b != null && b.Length > 0)
                     {

@@ -20,7 +20,7 @@ namespace ZalteTia.DataInfo
         {
             // The COMBO layout uses a 4-byte big-endian event position, which shifts the following
             // fields by two bytes compared with DeviceInfo.
-            this.eventPosition = (int)CommonHandler.ByteArrayToUIntTo(data,0);
+            this.eventPosition = (int)CommonHandler.ByteArrayToUInt(data,0);
             this.OverLoadFlag = data[4] == 1;
             this.priCurrentPosition = data[5];
             this.Mode = (DeviceMode)data[6];

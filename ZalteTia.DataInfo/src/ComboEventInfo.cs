@@ -75,7 +75,7 @@ namespace ZalteTia.DataInfo
             }
         }
 
-         public override string RequestString
+         public override string ResultString
         {
             get
             {

@@ -7,12 +7,10 @@ namespace ZalteTia.DataInfo
         /// </summary>
         public override PrivilegeGroup GenerateDataInfo()
         {
-            ComboPrivileGroup group = new ComboPrivileGroup()
+            return new ComboPrivileGroup()
             {
                 Sid = getNewSid()
             };
-
-            return group;
         }
     }
 }

@@ -40,7 +40,7 @@ namespace ZalteTia.DataInfo
                 {
                     // Deletes on the device every cached group, so none outside the new list stays
                     // and re-adding the new ones does not collide.
-                    numberCardResult = ComManagement.Instance.SendReuqest<CmdAck>(new DeleteNGroup(item.sid));
+                    numberCardResult = ComManagement.Instance.SendRequest<CmdAck>(new DeleteNGroup(item.sid));
                     if (numberCardResult!= CmdAck.Success)
                     {
                         return false;
@@ -59,7 +59,7 @@ namespace ZalteTia.DataInfo
                         }
                     }
 
-                    numberCardResult = ComManagement.Instance.SendReuqest<CmdAck>(new WriteNCard(this.nCard));
+                    numberCardResult = ComManagement.Instance.SendRequest<CmdAck>(new WriteNCard(this.nCard));
                     if (numberCardResult == CmdAck.Success)
                     {
                         CacheManagement.Instance.nCard = this.nCard;
@@ -67,7 +67,7 @@ namespace ZalteTia.DataInfo
                         // fingerprints.
                         foreach (var item in this.fingerList ?? new List<FingerData>())
                         {                               
-                            numberCardResult = ComManagement.Instance.SendReuqest<CmdAck>(new WriteFingerID(item.fingerId, item.personId));
+                            numberCardResult = ComManagement.Instance.SendRequest<CmdAck>(new WriteFingerID(item.fingerId, item.personId));
                             if (numberCardResult == CmdAck.Success)
                             {
                                 for (byte i = 0; i < 4; i++)
@@ -76,7 +76,7 @@ namespace ZalteTia.DataInfo
                                     // Template data must hold at least 512 bytes, or the copy
                                     // throws; block i covers bytes i*128 up to i*128+127.
                                     Array.Copy(item.data, (i * 128), data, 0, 128);
-                                    numberCardResult = ComManagement.Instance.SendReuqest<CmdAck>(new WriteFingerData(i, data));
+                                    numberCardResult = ComManagement.Instance.SendRequest<CmdAck>(new WriteFingerData(i, data));
                                     if (numberCardResult != CmdAck.Success)
                                     {
                                         return false;

@@ -20,7 +20,7 @@ namespace ZalteTia.DataInfo
         /// <summary>
         /// 前面超过4字节的自动去掉，0xffffffff默认成0
         /// </summary>
-        public static UInt32 ByteArrayToUIntTo(byte[] data, int startIndex)
+        public static UInt32 ByteArrayToUInt(byte[] data, int startIndex)
         {
             // Returns 0 for null or short input. All-0xff, which marks an empty slot, also reads
             // as 0.

@@ -45,10 +45,10 @@ namespace ZalteTia.DataInfo
         }
 
         /// <summary>
-        /// Despite the name, returns one past the highest employee ID, truncated to a byte, so a
+        /// Returns one past the highest employee ID, truncated to a byte, so a
         /// highest ID of 255 wraps to 0. With no employees it falls back to FingerStartID.
         /// </summary>
-        public byte getMaxEmployeeID()
+        public byte getNextEmployeeID()
         {
 
             var query = CacheManagement.Instance.Employees.Values.OrderByDescending((info)=>(info.EmployeeID));
@@ -64,7 +64,7 @@ namespace ZalteTia.DataInfo
         /// Returns one past the highest card ID, or EmployeeStartID when the cache is empty. A
         /// highest card ID of uint.MaxValue wraps to 0.
         /// </summary>
-        public uint getMaxCardID()
+        public uint getNextCardID()
         {
             var query = CacheManagement.Instance.Employees.Values.OrderByDescending((info) => (info.CardId));
             if (query != null && query.Count() > 0)
@@ -151,7 +151,7 @@ namespace ZalteTia.DataInfo
             {
                 FingerPrivilegeInfo info = new FingerPrivilegeInfo()
                 {
-                    EmployeeID = getMaxEmployeeID(),
+                    EmployeeID = getNextEmployeeID(),
                     Sid = getNewSid(0),
                     expireTime = DateTime.Now.AddYears(20),
                     SingleCard = true,
@@ -171,7 +171,7 @@ namespace ZalteTia.DataInfo
             {
                 PrivilegeInfo info = new PrivilegeInfo()
                 {
-                    EmployeeID = getMaxEmployeeID(),
+                    EmployeeID = getNextEmployeeID(),
                     Sid = getNewSid(0),
                     expireTime = DateTime.Now.AddYears(20),
                     SingleCard = true,
@@ -183,7 +183,7 @@ namespace ZalteTia.DataInfo
             {
                 ComboPrivilegeInfo info = new ComboPrivilegeInfo()
                 {
-                    EmployeeID = getMaxEmployeeID(),
+                    EmployeeID = getNextEmployeeID(),
                     Sid = getNewSid(0),
                     personId = getNewPersonId(2),
                     expireTime = DateTime.Now.AddYears(20),

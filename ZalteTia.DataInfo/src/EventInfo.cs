@@ -17,7 +17,7 @@ namespace ZalteTia.DataInfo
             if (data != null)
             {
                 eventID = (ushort)((data[0] << 8) + data[1]);
-                CardId = CommonHandler.ByteArrayToUIntTo(data, 4);
+                CardId = CommonHandler.ByteArrayToUInt(data, 4);
                 if (CardId > 0)
                 {
                     CacheManagement.Instance.Employees.TryGetValue(CardId, out _cardHolder);
@@ -89,7 +89,7 @@ namespace ZalteTia.DataInfo
 
         public CardResult result { get; set; }
 
-        public virtual string RequestString
+        public virtual string ResultString
         {
             get
             {

@@ -8,7 +8,7 @@ namespace ZalteTia.DataInfo
     /// </summary>
     public class FingerEventInfo : EventInfo
     {
-        protected FingerEventResult resut;
+        protected FingerEventResult fingerResult;
         public override void parseEvent(byte[] data)
         {
 
@@ -51,7 +51,7 @@ namespace ZalteTia.DataInfo
                 }
                 //事件时间
                 eventTime = CommonHandler.readDateTime(data, 8);
-                resut = (FingerEventResult)data[14];
+                fingerResult = (FingerEventResult)data[14];
                 if (data[15] > 0)
                 {
 
@@ -87,11 +87,11 @@ namespace ZalteTia.DataInfo
                 }
             }
         }
-        public override string RequestString
+        public override string ResultString
         {
             get
             {
-                return resut.GetName();
+                return fingerResult.GetName();
             }
         }
         /// <summary>

@@ -34,7 +34,7 @@ namespace ZalteTia.DataInfo
         public Finger [] fingerIDs { get; private  set; }
 
         //读取指纹信息 10byte
-        private void readerFingerIds(byte[] data ,int startIndex)
+        private void readFingerIds(byte[] data ,int startIndex)
         {
             // Finger i gets assignment i+1, so the ten slots map to fingers 1 to 10.
             for (int i = 0; i < 10; i++)
@@ -58,12 +58,12 @@ namespace ZalteTia.DataInfo
                     Name = Encoding.UTF8.GetString(data, 8, data[7]);
                 }
                 //工号 
-                EmployeeID = CommonHandler.ByteArrayToUIntTo(data, 28);
+                EmployeeID = CommonHandler.ByteArrayToUInt(data, 28);
                 //密码
                 password = CommonHandler.byteArrayToPasswordWithNoflag(data, 32);
                 SingleCard = data[43] == 1;
                 expireTime = CommonHandler.readDateTime(data, 36);
-                readerFingerIds(data, 44);
+                readFingerIds(data, 44);
             }
             catch
             {
@@ -115,7 +115,7 @@ namespace ZalteTia.DataInfo
             }
             if (SingleCard)
             {
-                SrcData[43] =(byte) 0X01;
+                SrcData[43] = 0X01;
             }
             // The checksum is written last, once every other byte is in place.
             SrcData[64] = getCheckSum(1);

@@ -80,7 +80,7 @@ namespace ZalteTia.DataInfo
         public override bool Add()
         {
             // The cache is only updated after the device acknowledges the write.
-            if (ComManagement.Instance.SendReuqest<CmdAck>(
+            if (ComManagement.Instance.SendRequest<CmdAck>(
                             new Package.OuputPackage.WriteNCardGroup(this)) == CmdAck.Success)
             {
                 CacheManagement.Instance.nGroupList.Add(this);
@@ -92,7 +92,7 @@ namespace ZalteTia.DataInfo
         public override bool Edit()
         {
             bool flag = false;
-            if (ComManagement.Instance.SendReuqest<CmdAck>(
+            if (ComManagement.Instance.SendRequest<CmdAck>(
                             new Package.OuputPackage.WriteNCardGroup(this)) == CmdAck.Success)
             {
                 // IndexOf matches by sid through Equals, so this replaces the cached group with
@@ -110,7 +110,7 @@ namespace ZalteTia.DataInfo
         public override bool delete()
         {
             bool flag = false;
-            if (ComManagement.Instance.SendReuqest<CmdAck>(
+            if (ComManagement.Instance.SendRequest<CmdAck>(
                 new Package.OuputPackage.DeleteNGroup(sid)) == CmdAck.Success)
             {
                 //删除对所有相关人员的引用，方便怎么调用时，能讲所有的相关引用都删除干净

@@ -56,13 +56,11 @@ namespace ZalteTia.DataInfo
         /// </summary>
         public override NCardGroupInfo GenerateDataInfo()
         {
-            NCardGroupInfo group = new NCardGroupInfo()
+            return new NCardGroupInfo()
             {
                 sid = getNewSid(),
                 CardsCount = 1,
             };
-
-            return group;
         }
     }
 }

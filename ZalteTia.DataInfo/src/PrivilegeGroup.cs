@@ -63,7 +63,7 @@ namespace ZalteTia.DataInfo
         protected virtual void addCardToEmployeeList(byte[] data, int startIndex)
         {
             UInt32 cardid = 0;
-            cardid = CommonHandler.ByteArrayToUIntTo(data, startIndex);
+            cardid = CommonHandler.ByteArrayToUInt(data, startIndex);
             // A card number of 0 marks an empty slot, and a card missing from the cache is
             // dropped. Later cards then move up, so person2 can hold the card from the third slot.
             if (cardid > 0)
@@ -364,7 +364,7 @@ namespace ZalteTia.DataInfo
             bool flag = false;
             // The cache changes only after the device acknowledges with Success; any other reply
             // leaves it as it was.
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new WritePrivilegeGroup(this)) == CmdAck.Success)
+            if (ComManagement.Instance.SendRequest<CmdAck>(new WritePrivilegeGroup(this)) == CmdAck.Success)
             {
                 CacheManagement.Instance.PriGroupList.Add(this);
                 flag = true;
@@ -375,7 +375,7 @@ namespace ZalteTia.DataInfo
         public override bool Edit()
         {
             bool flag = false;
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new WritePrivilegeGroup(this)) == CmdAck.Success)
+            if (ComManagement.Instance.SendRequest<CmdAck>(new WritePrivilegeGroup(this)) == CmdAck.Success)
             {
                 // The cached entry with the same Sid is replaced by this instance. If none is
                 // cached, false is returned although the device accepted the write.
@@ -392,7 +392,7 @@ namespace ZalteTia.DataInfo
         public override bool delete()
         {
             bool flag = false;
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new DeletePrivilegeGroup(this)) == CmdAck.Success)
+            if (ComManagement.Instance.SendRequest<CmdAck>(new DeletePrivilegeGroup(this)) == CmdAck.Success)
             {
                 flag = (CacheManagement.Instance.PriGroupList.Remove(this));
                 // Cardholder links are cleared only when the group was actually in the cache.

@@ -38,7 +38,7 @@ namespace ZalteTia.DataInfo
             Sid = data[0];
             timeGroup = data[42];
 
-            CardId = CommonHandler.ByteArrayToUIntTo(data, 3);
+            CardId = CommonHandler.ByteArrayToUInt(data, 3);
 
             try
             {
@@ -48,7 +48,7 @@ namespace ZalteTia.DataInfo
                 {
                     Name = Encoding.UTF8.GetString(data, 8, data[7]);
                 }
-                EmployeeID = CommonHandler.ByteArrayToUIntTo(data, 28);
+                EmployeeID = CommonHandler.ByteArrayToUInt(data, 28);
                 password = CommonHandler.byteArrayToPasswordWithNoflag(data, 32);
                 SingleCard = data[43] == 1;
                 expireTime = CommonHandler.readDateTime(data, 36);
@@ -338,7 +338,7 @@ namespace ZalteTia.DataInfo
         /// <summary>
         /// Compares down to the second, so sub-second ticks and DateTimeKind are ignored.
         /// </summary>
-        private bool compareexpireTime(DateTime d1, DateTime d2)
+        private bool compareExpireTime(DateTime d1, DateTime d2)
         {
             if (d1.Year == d2.Year && d1.Month == d2.Month && d1.Day == d2.Day &&
                 d1.Hour == d2.Hour && d1.Minute == d2.Minute && d1.Second == d2.Second)
@@ -357,7 +357,7 @@ namespace ZalteTia.DataInfo
             PrivilegeInfo info = a as PrivilegeInfo;
             if (info != null && CardId == info.CardId && info.Name == Name &&
                 comparePassword(info.password, password) && SingleCard == info.SingleCard &&
-                compareexpireTime(expireTime, info.expireTime) && timeGroup == info.timeGroup &&
+                compareExpireTime(expireTime, info.expireTime) && timeGroup == info.timeGroup &&
                 EmployeeID == info.EmployeeID)
             {
                 return true;
@@ -411,7 +411,7 @@ namespace ZalteTia.DataInfo
         {
             bool ret = false;
             // The cache changes only after the controller acknowledges the write.
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new DataInfo.Package.OuputPackage.WritePrivilege(this)) == CmdAck.Success)
+            if (ComManagement.Instance.SendRequest<CmdAck>(new DataInfo.Package.OuputPackage.WritePrivilege(this)) == CmdAck.Success)
             {
                 CacheManagement.Instance.Employees.Add(this.CardId, this);
 
@@ -423,7 +423,7 @@ namespace ZalteTia.DataInfo
         public override bool Edit()
         {
             bool ret = false;
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new DataInfo.Package.OuputPackage.WritePrivilege(this)) == CmdAck.Success)
+            if (ComManagement.Instance.SendRequest<CmdAck>(new DataInfo.Package.OuputPackage.WritePrivilege(this)) == CmdAck.Success)
             {
                 CacheManagement.Instance.Employees[this.CardId] = this;
                 // Remove matches by card number, so this swaps whatever instance a group held for
@@ -442,7 +442,7 @@ namespace ZalteTia.DataInfo
         public override bool delete()
         {
             bool ret = false;
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new DataInfo.Package.OuputPackage.DeletePrivilegeInfo(this)) == CmdAck.Success)
+            if (ComManagement.Instance.SendRequest<CmdAck>(new DataInfo.Package.OuputPackage.DeletePrivilegeInfo(this)) == CmdAck.Success)
             {
                 ret = CacheManagement.Instance.Employees.Remove(this.CardId);
                 // Groups are touched only if the card was in the cache. A group left empty is

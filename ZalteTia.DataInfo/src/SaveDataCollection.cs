@@ -12,7 +12,7 @@ namespace ZalteTia.DataInfo
     {
         public void readPublicPassword()
         {
-            this.publicPassword = ComManagement.Instance.SendReuqest<String>(new ReadPublicPassword());
+            this.publicPassword = ComManagement.Instance.SendRequest<String>(new ReadPublicPassword());
         }
 
         public Dictionary<uint, PrivilegeInfo> Employees { get; set; }
@@ -54,15 +54,15 @@ namespace ZalteTia.DataInfo
             CacheManagement.Instance.Employees.Clear();
             CacheManagement.Instance.PriGroupList.Clear();
             CacheManagement.Instance.TimeGroupList.Clear();
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new DeleteAllPrivilege()) != CmdAck.Success)
+            if (ComManagement.Instance.SendRequest<CmdAck>(new DeleteAllPrivilege()) != CmdAck.Success)
                 return false;
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new DeleteAllTimeGroup()) != CmdAck.Success)
+            if (ComManagement.Instance.SendRequest<CmdAck>(new DeleteAllTimeGroup()) != CmdAck.Success)
                 return false;
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new DeleteAllPrivilegeGroup()) != CmdAck.Success)
+            if (ComManagement.Instance.SendRequest<CmdAck>(new DeleteAllPrivilegeGroup()) != CmdAck.Success)
                 return false;
             // Sent after the three wipes and before any records are added; any failing step stops
             // the load and returns false.
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new WritePublicPassword(this.publicPassword)) != CmdAck.Success)
+            if (ComManagement.Instance.SendRequest<CmdAck>(new WritePublicPassword(this.publicPassword)) != CmdAck.Success)
                 return false;
 
             // Null collections are skipped, but a partial load is not rolled back when one Add

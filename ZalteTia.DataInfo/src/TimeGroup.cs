@@ -527,9 +527,9 @@ namespace ZalteTia.DataInfo
             bool ret = false;
             CmdAck ack = CmdAck.Success;
             // Group 255 is only cached; it is never written to the controller.
-            if (sid != 255)
+            if (sid != ValidGroupId)
             {
-                ack = ComManagement.Instance.SendReuqest<CmdAck>(new DataInfo.Package.OuputPackage.WriteTimeGroup(this));
+                ack = ComManagement.Instance.SendRequest<CmdAck>(new DataInfo.Package.OuputPackage.WriteTimeGroup(this));
             }
             if (ack == CmdAck.Success)
             {
@@ -541,7 +541,7 @@ namespace ZalteTia.DataInfo
         public override bool Edit()
         {
             bool ret = false;
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new DataInfo.Package.OuputPackage.WriteTimeGroup(this)) == CmdAck.Success)
+            if (ComManagement.Instance.SendRequest<CmdAck>(new DataInfo.Package.OuputPackage.WriteTimeGroup(this)) == CmdAck.Success)
             {
                 CacheManagement.Instance.TimeGroupList[sid] = this;
                 ret = true;
@@ -551,7 +551,7 @@ namespace ZalteTia.DataInfo
         public override bool delete()
         {
             bool ret = false;
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new DataInfo.Package.OuputPackage.DeleteTimeGroup(this)) == CmdAck.Success)
+            if (ComManagement.Instance.SendRequest<CmdAck>(new DataInfo.Package.OuputPackage.DeleteTimeGroup(this)) == CmdAck.Success)
             {
                 ret = CacheManagement.Instance.TimeGroupList.Remove(sid);
             }

@@ -27,7 +27,7 @@ namespace ZalteTia.DataInfo
             int sid = getNewSid();
             // Only slots 0 to 15 are allowed; when all sixteen are taken this returns null and the
             // caller must handle it.
-            if (sid >= 0 && sid < 16)
+            if (sid >= 0 && sid < CacheManagement.MaxTimeGroup)
             {
                 group = new TimeGroup();
 

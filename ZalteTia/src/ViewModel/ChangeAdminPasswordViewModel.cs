@@ -91,13 +91,13 @@ namespace ZalteTia.ViewModel
             }
             // Unlike the public password, the old admin password is checked by the device, which
             // answers true or false. It is never read back.
-            if (ComManagement.Instance.SendReuqest<bool>(new DataInfo.Package.OuputPackage.ValidAdminPassword(oldPsw)) == false)
+            if (ComManagement.Instance.SendRequest<bool>(new DataInfo.Package.OuputPackage.ValidAdminPassword(oldPsw)) == false)
             {
                 UserMessageBox.Error("旧密码不正确", "错误");
                 return;
             }
             // The write is sent only after the device has accepted the old password.
-            DataInfo.CmdAck result = ComManagement.Instance.SendReuqest<DataInfo.CmdAck>(new DataInfo.Package.OuputPackage.WriteAdminPassword(password1));
+            DataInfo.CmdAck result = ComManagement.Instance.SendRequest<DataInfo.CmdAck>(new DataInfo.Package.OuputPackage.WriteAdminPassword(password1));
             if (result == DataInfo.CmdAck.Success)
             {
                 Close();

@@ -151,7 +151,7 @@ namespace ZalteTia.ViewModel
 
         private void getCardID(object obj)
         {
-            CardID = ComManagement.Instance.SendReuqest<string>(new ReadCardID());
+            CardID = ComManagement.Instance.SendRequest<string>(new ReadCardID());
         }
 
         /// <summary>

@@ -111,7 +111,7 @@ namespace ZalteTia.ViewModel
             }
             // The cached value is changed before sending, because WriteNCard takes the cached
             // object.
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new DataInfo.Package.OuputPackage.WriteNCard(CacheManagement.Instance.nCard)) == CmdAck.Success)
+            if (ComManagement.Instance.SendRequest<CmdAck>(new DataInfo.Package.OuputPackage.WriteNCard(CacheManagement.Instance.nCard)) == CmdAck.Success)
             {
                 UserMessageBox.Info("保存成功", "系统信息");
                 return;

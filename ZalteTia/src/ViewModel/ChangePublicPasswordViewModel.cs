@@ -76,9 +76,9 @@ namespace ZalteTia.ViewModel
             }
             // The public password is read back from the device and compared as plain text with
             // what the user entered. Only on a match is the new one written.
-            if (ComManagement.Instance.SendReuqest<string>(new DataInfo.Package.OuputPackage.ReadPublicPassword()) == oldPsw)
+            if (ComManagement.Instance.SendRequest<string>(new DataInfo.Package.OuputPackage.ReadPublicPassword()) == oldPsw)
             {
-                DataInfo.CmdAck result = ComManagement.Instance.SendReuqest<DataInfo.CmdAck>(new DataInfo.Package.OuputPackage.WritePublicPassword(this.password1));
+                DataInfo.CmdAck result = ComManagement.Instance.SendRequest<DataInfo.CmdAck>(new DataInfo.Package.OuputPackage.WritePublicPassword(this.password1));
                 if (result == DataInfo.CmdAck.Success)
                 {
                     // The window closes only on an Ok acknowledgement. Any other result is shown

@@ -92,7 +92,7 @@ namespace ZalteTia.ViewModel
                         // The finger slot (m.Key, cast to byte) is selected for this person before
                         // its data blocks are sent. Any failed ack stops the loop while the record
                         // stays saved and the cache is kept.
-                        if (ComManagement.Instance.SendReuqest<CmdAck>(new WriteFingerID((byte)m.Key,
+                        if (ComManagement.Instance.SendRequest<CmdAck>(new WriteFingerID((byte)m.Key,
                             currentCombo.personId)) == CmdAck.Success)
                         {
                             // Each cached template is sent as four 128-byte blocks, so m.Value
@@ -102,7 +102,7 @@ namespace ZalteTia.ViewModel
                             {
                                 byte[] block = new byte[128];
                                 Array.Copy(m.Value, i * 128, block, 0, 128);
-                                if (ComManagement.Instance.SendReuqest<CmdAck>(
+                                if (ComManagement.Instance.SendRequest<CmdAck>(
                                     new WriteFingerData(i, block)) != CmdAck.Success)
                                 {
                                     UserMessageBox.Info("下载指纹失败", "系统信息");

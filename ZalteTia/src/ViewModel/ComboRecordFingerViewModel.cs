@@ -33,7 +33,7 @@ namespace ZalteTia.ViewModel
             bool bfail = false;
             for (byte i = 0; i < 4; i++)
             {
-                byte[] result = ComManagement.Instance.SendReuqest<byte[]>(new ReadFingerData(i));
+                byte[] result = ComManagement.Instance.SendRequest<byte[]>(new ReadFingerData(i));
                 // 128 bytes is the size of one chunk. A chunk that is null or a different length
                 // marks the whole read as failed.
                 if (result != null && result.Length == 128)
@@ -85,7 +85,7 @@ namespace ZalteTia.ViewModel
                     CurrentFinger.fingerId = 0;
                     setCurrentFinger();
                 }
-                else if (ComManagement.Instance.SendReuqest<CmdAck>(new DeleteComboFingerID(CurrentFinger.FingerAssignInt,comboInfo.personId)) == CmdAck.Success)
+                else if (ComManagement.Instance.SendRequest<CmdAck>(new DeleteComboFingerID(CurrentFinger.FingerAssignInt,comboInfo.personId)) == CmdAck.Success)
                 {
                     //接收成功
                     CurrentFinger.fingerId = 0;

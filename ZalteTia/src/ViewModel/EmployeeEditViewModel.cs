@@ -309,7 +309,7 @@ namespace ZalteTia.ViewModel
 
         void getCardID(object obj)
         {
-            this.CardID = ComManagement.Instance.SendReuqest<string>(new ReadCardID());
+            this.CardID = ComManagement.Instance.SendRequest<string>(new ReadCardID());
         }
 
         /// <summary>
@@ -438,7 +438,7 @@ namespace ZalteTia.ViewModel
                 foreach (var id in recordFinger.ids)
                 {
                     if (id > 0)
-                        ComManagement.Instance.SendReuqest<CmdAck>(new DeleteFingerID(id));
+                        ComManagement.Instance.SendRequest<CmdAck>(new DeleteFingerID(id));
                 }
             }
             base.Close();

@@ -167,16 +167,16 @@ namespace ZalteTia.ViewModel
         void readDeviceInfo(object obj)
         { 
             // 设置设备时间
-            ComManagement.Instance.SendReuqest<CmdAck>(new WriteDeviceTime()); 
+            ComManagement.Instance.SendRequest<CmdAck>(new WriteDeviceTime()); 
             // 获取设备初始状态
-            DevInfo = ComManagement.Instance.SendReuqest<DeviceInfo>(new ReadDeviceInfo());
+            DevInfo = ComManagement.Instance.SendRequest<DeviceInfo>(new ReadDeviceInfo());
             // Version and device time are read only when device info came back. With null DevInfo
             // the event refresh later loads nothing.
             if (DevInfo != null)
             {  
-                DevInfo.Version = ComManagement.Instance.SendReuqest<string>(new ReadVersion()); 
+                DevInfo.Version = ComManagement.Instance.SendRequest<string>(new ReadVersion()); 
 
-                DevInfo.DevTime = ComManagement.Instance.SendReuqest<DateTime>(new ReadDeviceTime());
+                DevInfo.DevTime = ComManagement.Instance.SendRequest<DateTime>(new ReadDeviceTime());
 
             }
 
@@ -394,7 +394,7 @@ namespace ZalteTia.ViewModel
                     showWaiting(1);
                     System.Threading.ThreadPool.QueueUserWorkItem((s) =>
                     {
-                        ComManagement.Instance.SendReuqest<CmdAck>(new DeleteAllEvent());
+                        ComManagement.Instance.SendRequest<CmdAck>(new DeleteAllEvent());
                         closeWaiting();
                     });
                 }
@@ -505,7 +505,7 @@ namespace ZalteTia.ViewModel
                     for (byte i = 1; i < 11; i++)
                     {
                         // 检测指纹存在
-                        if (ComManagement.Instance.SendReuqest<CmdAck>(new CheckFingerData(i, info.personId)) ==
+                        if (ComManagement.Instance.SendRequest<CmdAck>(new CheckFingerData(i, info.personId)) ==
                             CmdAck.Success)
                         {
                             // 读取指纹数据
@@ -520,7 +520,7 @@ namespace ZalteTia.ViewModel
 
                             for (byte j = 0; j < 4; j++)
                             {
-                                var fingers = ComManagement.Instance.SendReuqest<byte[]>(new ReadFingerData(j));
+                                var fingers = ComManagement.Instance.SendRequest<byte[]>(new ReadFingerData(j));
                                 // Any null or short block marks the finger as failed.
                                 if (fingers != null && fingers.Length == 128)
                                 {
@@ -1011,7 +1011,7 @@ public string Test
             MainGrid.Columns.Add(new System.Windows.Controls.DataGridTextColumn()
             {
                 Header = "验证结果",
-                Binding = new System.Windows.Data.Binding("RequestString")
+                Binding = new System.Windows.Data.Binding("ResultString")
                 {
                     Mode = System.Windows.Data.BindingMode.OneWay
                 }

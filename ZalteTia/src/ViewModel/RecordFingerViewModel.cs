@@ -154,7 +154,7 @@ namespace ZalteTia.ViewModel
                 if (!UserMessageBox.Confirm(string.Format("确认要删除{0}的指纹吗？", EnumToString.GetName(CurrentFinger.fingerAssign)), "系统信息"))
                     return;
 
-                var ack = ComManagement.Instance.SendReuqest<CmdAck>(new DeleteFingerID(CurrentFinger.fingerId));
+                var ack = ComManagement.Instance.SendRequest<CmdAck>(new DeleteFingerID(CurrentFinger.fingerId));
                 if (ack == CmdAck.Success)
                 {
                     // The local slot is cleared only after the reader acknowledges the delete, so
@@ -221,7 +221,7 @@ namespace ZalteTia.ViewModel
                 // Reset so a read that returns nothing, or a print that is rejected, is not
                 // reported as a capture.
                 fingerId = 0;
-                var ack = ComManagement.Instance.SendReuqest<FingerResult>(new ReadFingerID());
+                var ack = ComManagement.Instance.SendRequest<FingerResult>(new ReadFingerID());
                 if (ack != null)
                 {
                     fingerId = ack.fingerId;
@@ -283,7 +283,7 @@ namespace ZalteTia.ViewModel
         protected virtual void handleResult()
         {
             // The card id is cast to a byte, so only its low 8 bits are sent to the reader.
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new BindingFinger(fingerId, (byte)CurrentEmployee.CardId, CurrentFinger.fingerAssign)) == CmdAck.Success)
+            if (ComManagement.Instance.SendRequest<CmdAck>(new BindingFinger(fingerId, (byte)CurrentEmployee.CardId, CurrentFinger.fingerAssign)) == CmdAck.Success)
             {
                 CurrentFinger.fingerId = fingerId;
                 ids.Add(fingerId);

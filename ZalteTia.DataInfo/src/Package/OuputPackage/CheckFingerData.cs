@@ -2,8 +2,8 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
 {
     public class CheckFingerData: OutPutCmdAckPackage
     {
-        int sid;
-        int PERSONid;
+        int fingerId;
+        int personId;
         public CheckFingerData(byte fingerID,byte personID)
         {
             // The payload layout is the same as DeleteComboFingerID, with the finger in the high
@@ -12,8 +12,8 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
             PackageData = new byte[2];
             PackageData[0] = personID; //cardid
             PackageData[1] =(byte) (fingerID << 4);
-            sid = fingerID;
-            PERSONid = personID;
+            fingerId = fingerID;
+            personId = personID;
             //指纹索引人员ID1-depend on device
             //手指：1-10
         }
@@ -21,7 +21,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
         {
             get
             {
-                return string.Format("查询指纹,人员ID{0},手指：{1}",  PERSONid , sid);
+                return string.Format("查询指纹,人员ID{0},手指：{1}",  personId , fingerId);
             }
         }
     }

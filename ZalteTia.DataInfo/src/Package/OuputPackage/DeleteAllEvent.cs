@@ -5,7 +5,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
     /// <summary>
     /// Sends no data, so the frame is four bytes: 0xA5, length byte 1, type 67 and the checksum.
     /// </summary>
-    public DeleteAllEvent() => this.PackageType = (byte) 67;
+    public DeleteAllEvent() => this.PackageType = 67;
 
     /// <summary>
     /// A COMBO device gets 300000 ms to clear its events; other device types get 10000 ms.

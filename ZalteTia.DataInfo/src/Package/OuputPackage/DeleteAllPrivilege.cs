@@ -2,7 +2,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
 {
   public class DeleteAllPrivilege : OutPutCmdAckPackage
   {
-    public DeleteAllPrivilege() => this.PackageType = (byte) 68;
+    public DeleteAllPrivilege() => this.PackageType = 68;
 
     /// <summary>
     /// Clearing all rights can take a long time on the device, so the wait is 300000 ms.

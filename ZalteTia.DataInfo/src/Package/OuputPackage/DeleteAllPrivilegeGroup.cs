@@ -2,7 +2,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
 {
   public class DeleteAllPrivilegeGroup : OutPutCmdAckPackage
   {
-    public DeleteAllPrivilegeGroup() => this.PackageType = (byte) 71;
+    public DeleteAllPrivilegeGroup() => this.PackageType = 71;
 
     /// <summary>
     /// Clearing all group rights waits 300000 ms.

@@ -2,7 +2,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
 {
   public class DeleteAllTimeGroup : OutPutCmdAckPackage
   {
-    public DeleteAllTimeGroup() => this.PackageType = (byte) 69;
+    public DeleteAllTimeGroup() => this.PackageType = 69;
 
     /// <summary>
     /// Clearing all time groups waits 300000 ms.

@@ -5,7 +5,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
     public DeleteFingerID(
       byte id)
     {
-      this.PackageType = (byte) 72;
+      this.PackageType = 72;
       // Payload is the single fingerprint ID byte.
       this.PackageData = new byte[1];
       this.PackageData[0] = id;

@@ -5,7 +5,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
     /// <summary>
     /// No timeout override, so the base 3000 ms applies.
     /// </summary>
-    public DeletePublicPassword() => this.PackageType = (byte) 70;
+    public DeletePublicPassword() => this.PackageType = 70;
 
     public override string RequestName => "删除公共密码";
   }

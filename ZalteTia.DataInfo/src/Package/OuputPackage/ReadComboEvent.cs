@@ -9,15 +9,15 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
         /// The start id is sent big-endian in bytes 0-3 and the count in byte 4; the count is
         /// truncated to a byte.
         /// </summary>
-        public ReadComboEvent(int sid, int count)
+        public ReadComboEvent(int eventId, int count)
         {
             PackageType = 0x01;
-            this.EventId = sid;
+            this.EventId = eventId;
             PackageData = new byte[5];
-            PackageData[3] = (byte)((int)sid & 0XFF);
-            PackageData[2] = (byte)((int)sid >> 8);
-            PackageData[1] = (byte)((int)sid >> 16);
-            PackageData[0] = (byte)((int)sid >> 24);
+            PackageData[3] = (byte)(eventId & 0XFF);
+            PackageData[2] = (byte)(eventId >> 8);
+            PackageData[1] = (byte)(eventId >> 16);
+            PackageData[0] = (byte)(eventId >> 24);
             PackageData[4] = (byte)count;
             this.count = count;
         }
@@ -29,12 +29,12 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
         /// 表示从开始事件之后的多少条数据
         /// </summary>
        public int count { get; private set; }
-        protected override void doHandleResut(byte dataType, byte[] data)
+        protected override void doHandleResult(byte dataType, byte[] data)
         {
             List<EventInfo > eventInfoList = new List<EventInfo>();
             // The reply must be 132 bytes, made of a 4-byte echo of the start id and eight 16-byte
             // records, and the echo must match the requested id.
-            if (dataType == 0x80 && data != null && data.Length == 132 && (int)CommonHandler.ByteArrayToUIntTo(data, 0) == EventId)
+            if (dataType == 0x80 && data != null && data.Length == 132 && (int)CommonHandler.ByteArrayToUInt(data, 0) == EventId)
             {
                 // This assumes count is at most 8, since a larger count would read past the
                 // 132-byte reply.

@@ -10,7 +10,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
             PackageData[0] = groupID;
             GroupId = groupID;
         }
-        protected override void doHandleResut(byte dataType, byte[] data)
+        protected override void doHandleResult(byte dataType, byte[] data)
         {
             // The reply must be 33 bytes, echo the group id and carry the 0xA6 marker; COMBO
             // devices get the combination type.

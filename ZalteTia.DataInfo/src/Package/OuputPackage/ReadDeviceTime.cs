@@ -7,7 +7,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
             PackageType = 0X07;
         }
 
-        protected override void doHandleResut(byte dataType, byte[] data)
+        protected override void doHandleResult(byte dataType, byte[] data)
         {
             // The reply length is not checked before the time is read from offset 0.
             if (dataType == 0x86)

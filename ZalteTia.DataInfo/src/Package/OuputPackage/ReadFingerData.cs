@@ -4,23 +4,23 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
 {
     public class ReadFingerData : OutputPackageBase
     {
-        byte sid;
-        public ReadFingerData(byte sid)
+        byte blockIndex;
+        public ReadFingerData(byte blockIndex)
         {
             PackageType = 0x0b;
             PackageData = new byte[1];
-            PackageData[0] = sid;
-            this.sid = sid;
+            PackageData[0] = blockIndex;
+            this.blockIndex = blockIndex;
         }
-        protected override void doHandleResut(byte dataType, byte[] data)
+        protected override void doHandleResult(byte dataType, byte[] data)
         {
-            // The reply must echo the sid and carry 128 bytes of template after it.
-            if (dataType == 0x8a && data != null && data[0] == sid && data.Length == 129)
+            // The reply must echo the block index and carry 128 bytes of template after it.
+            if (dataType == 0x8a && data != null && data[0] == blockIndex && data.Length == 129)
             {
                 //获取指纹
-                byte[] tdzpData = new byte[128];
-                Array.Copy(data, 1, tdzpData, 0, 128);
-                resultData = tdzpData;
+                byte[] templateBlock = new byte[128];
+                Array.Copy(data, 1, templateBlock, 0, 128);
+                resultData = templateBlock;
             }
             
         }
@@ -28,7 +28,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
         {
             get
             {
-                return "读取新采集的指纹特征:"+sid;
+                return "读取新采集的指纹特征:"+blockIndex;
             }
         }
     }

@@ -9,7 +9,7 @@ public class ReadFingerID : OutputPackageBase
     /// </summary>
     public override int packageTimeout => 61000;
 
-    protected override void doHandleResut(byte dataType, byte[] data)
+    protected override void doHandleResult(byte dataType, byte[] data)
     {
         // Only a type 137 reply with exactly two data bytes sets resultData; any other reply
         // leaves it unchanged.

@@ -7,7 +7,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
             PackageType = 0X0C;
 
         }
-        protected override void doHandleResut(byte dataType, byte[] data)
+        protected override void doHandleResult(byte dataType, byte[] data)
         {
             // Any other reply type gives an all-zero 96-byte NCardInfo, so a result object is
             // always produced.

@@ -10,7 +10,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
             PackageData = new byte[]{sid};
         }
 
-        protected override void doHandleResut(byte dataType, byte[] data)
+        protected override void doHandleResult(byte dataType, byte[] data)
         {
             // The reply must be 89 bytes, echo the sid and carry the 0xA8 marker.
             if (dataType==0X8c&&data !=null && data.Length == 89&& data[0]== sid&&data[1]==0xA8 )

@@ -15,7 +15,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
             sid = priID;
         }
 
-        protected override void doHandleResut(byte dataType, byte[] data)
+        protected override void doHandleResult(byte dataType, byte[] data)
         {
             // The reply must be a 65-byte record that echoes the requested id and carries the 0xA2
             // marker.

@@ -7,7 +7,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
             PackageType = 0x04;
         }
 
-        protected override void doHandleResut(byte dataType, byte[] data)
+        protected override void doHandleResult(byte dataType, byte[] data)
         {
             // Only an 8-byte reply is decoded.
             if (dataType == 0x83 &&data!=null &&data.Length == 8)

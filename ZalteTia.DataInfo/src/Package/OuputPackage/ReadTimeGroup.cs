@@ -11,7 +11,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
             Sid = groupid;
         }
 
-        protected override void doHandleResut(byte dataType, byte[] data)
+        protected override void doHandleResult(byte dataType, byte[] data)
         {
             // The reply must be 33 bytes with the 0xA3 marker, and byte 0 must echo the group id.
             if (dataType == 0x82 && data != null && data.Length == 33 &&data[1]== 0xA3 && data[0] ==Sid)

@@ -6,7 +6,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
         {
             PackageType = 0x06;
         }
-        protected override void doHandleResut(byte dataType, byte[] data)
+        protected override void doHandleResult(byte dataType, byte[] data)
         {
             if (dataType == 0x85 && data != null && data.Length == 2)
             {

@@ -7,7 +7,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
     {
       if (info == null)
         throw new ArgumentNullException("人员数据为空");
-      this.PackageType = (byte) 42;
+      this.PackageType = 42;
       // Must run before SrcData is read, because SrcData is what becomes the payload.
       info.generateFrameData();
       this.PackageData = info.SrcData;

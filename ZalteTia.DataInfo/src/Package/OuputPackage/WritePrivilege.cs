@@ -9,7 +9,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
     {
       if (info == null)
         throw new ArgumentNullException("人员数据为空");
-      this.PackageType = (byte) 33;
+      this.PackageType = 33;
       info.generateFrameData();
       this.PackageData = info.SrcData;
       // Keeps Sid so RequestName can name the right being written.

@@ -9,7 +9,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
       // Fails before generateFrameData is called, so a null group never reaches the frame.
       if (info == null)
         throw new ArgumentNullException("多卡组数据为空");
-      this.PackageType = (byte) 36;
+      this.PackageType = 36;
       // Must run before SrcData is read, because SrcData is what becomes the payload.
       info.generateFrameData();
       this.PackageData = info.SrcData;

@@ -92,7 +92,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
         /// <summary>
         /// The reply is ignored, so resultData is never set.
         /// </summary>
-        protected override void doHandleResut(byte dataType, byte[] data)
+        protected override void doHandleResult(byte dataType, byte[] data)
         {
 
         }
@@ -111,7 +111,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
             PackageType = 0X27;
             PackageData = CommonHandler.passwordTobyteArray(password);
         }
-        protected override void doHandleResut(byte dataType, byte[] data)
+        protected override void doHandleResult(byte dataType, byte[] data)
         {
             // Only reply types 0xB1-0xB3 count as success, and a successful reply also sets the
             // global device type.

@@ -90,7 +90,7 @@ namespace ZalteTia.DataInfo
         {
             bool bRet = false;
             // The cache is replaced only after the controller acknowledges with Success.
-            if (ComManagement.Instance.SendReuqest<CmdAck>(new WriteNCard(this)) == CmdAck.Success)
+            if (ComManagement.Instance.SendRequest<CmdAck>(new WriteNCard(this)) == CmdAck.Success)
             {
                 CacheManagement.Instance.nCard = this;
                 bRet = true;

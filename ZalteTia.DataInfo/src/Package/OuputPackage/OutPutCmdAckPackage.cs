@@ -7,7 +7,7 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
         /// <summary>
         /// The reply's type byte itself is the acknowledgement code, and the payload is ignored.
         /// </summary>
-        protected override void doHandleResut(byte dataType, byte[] data)
+        protected override void doHandleResult(byte dataType, byte[] data)
         {
             resultData = (CmdAck)dataType;
         }

@@ -17,12 +17,12 @@ namespace ZalteTia.DataInfo.Package.OuputPackage
             }
         }
 
-        protected override void doHandleResut(byte dataType, byte[] data)
+        protected override void doHandleResult(byte dataType, byte[] data)
         {
             if (dataType == 0x88 &&data!=null && data.Length == 5)
             {
                 // The card number is the 4 bytes after byte 0, returned as a decimal string.
-                resultData = CommonHandler.ByteArrayToUIntTo(data, 1).ToString();
+                resultData = CommonHandler.ByteArrayToUInt(data, 1).ToString();
             }
         }
         public override string RequestName

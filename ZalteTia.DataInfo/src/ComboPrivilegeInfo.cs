@@ -23,7 +23,7 @@ namespace ZalteTia.DataInfo
         /// low two bits of byte startIndex. A set bit gives finger id i+1 and a clear bit gives 0.
         /// For example, 0x05 in byte 48 assigns fingers 1 and 3.
         /// </summary>
-        void readerFingerIds(byte[] data,int startIndex)
+        void readFingerIds(byte[] data,int startIndex)
         {
             for (int i = 0; i < 10;i++ )
             {
@@ -75,20 +75,20 @@ namespace ZalteTia.DataInfo
             // it keep their previous values.
             try
             {
-                CardId = CommonHandler.ByteArrayToUIntTo(data, 50);
-                personId = (byte)(CommonHandler.ByteArrayToUIntTo(data, 3));
+                CardId = CommonHandler.ByteArrayToUInt(data, 50);
+                personId = (byte)(CommonHandler.ByteArrayToUInt(data, 3));
                 // The name is read only for a length byte of 1 to 20 (bytes 8-27, as CheckName
                 // allows); otherwise Name keeps its previous value.
                 if (data[7] > 0 && data[7] <= 20)
                 {
                     Name = Encoding.UTF8.GetString(data, 8, data[7]);
                 }
-                EmployeeID = CommonHandler.ByteArrayToUIntTo(data, 28);
+                EmployeeID = CommonHandler.ByteArrayToUInt(data, 28);
                 password = CommonHandler.byteArrayToPasswordWithNoflag(data, 32);
                 SingleCard = (data[43] == 1);
                 expireTime = CommonHandler.readDateTime(data, 36);
 
-                readerFingerIds(data, 47);
+                readFingerIds(data, 47);
             }
             catch { }
         }
@@ -126,7 +126,7 @@ namespace ZalteTia.DataInfo
                 if (fingerIDs[i].bAssign)
                 {
                     // Finger n sets bit n-1. For example, fingers 1 and 10 give fp = 0x0201, so
-                    // byte 47 = 0x02 and byte 48 = 0x01, which is the layout readerFingerIds reads
+                    // byte 47 = 0x02 and byte 48 = 0x01, which is the layout readFingerIds reads
                     // back.
                     fp |=(ushort)(0x01 << (fingerIDs[i].FingerAssignInt - 1));
                 }
@@ -140,7 +140,7 @@ namespace ZalteTia.DataInfo
         public override bool Add()
         {
             bool bAdd = false;
-            if (CmdAck.Success == ComManagement.Instance.SendReuqest<CmdAck>(new WritePrivilege(this)))
+            if (CmdAck.Success == ComManagement.Instance.SendRequest<CmdAck>(new WritePrivilege(this)))
             {
                 // The cache is updated only after the device acknowledges the write.
                 // Dictionary.Add throws if personId is already cached.
@@ -207,7 +207,7 @@ namespace ZalteTia.DataInfo
         public override bool Edit()
         {
             bool bE = false;
-            if(CmdAck.Success== ComManagement.Instance.SendReuqest<CmdAck>(new WritePrivilege(this)))
+            if(CmdAck.Success== ComManagement.Instance.SendRequest<CmdAck>(new WritePrivilege(this)))
             {
                 CacheManagement.Instance.Employees[personId] = this;
                 foreach(var p in PriGroup)
@@ -225,7 +225,7 @@ namespace ZalteTia.DataInfo
         public override bool delete()
         {
             bool bDelete = false;
-            if (CmdAck.Success == ComManagement.Instance.SendReuqest<CmdAck>(
+            if (CmdAck.Success == ComManagement.Instance.SendRequest<CmdAck>(
                 new DeletePrivilegeInfo(this)))
             {
                
@@ -240,7 +240,7 @@ namespace ZalteTia.DataInfo
                         if (p.bAssign)
                         {
                             // The acknowledgements of the per-finger deletes are not checked.
-                            ComManagement.Instance.SendReuqest<CmdAck>(new DeleteComboFingerID(p.FingerAssignInt, personId));
+                            ComManagement.Instance.SendRequest<CmdAck>(new DeleteComboFingerID(p.FingerAssignInt, personId));
                         }
                     }
                     // 从固定组合中移除
