@@ -320,13 +320,13 @@ namespace ZalteTia.ViewModel
         {
             Memo = "请在10秒内刷卡";
             System.Threading.ThreadPool.QueueUserWorkItem(getCardID);
-            DateTime s = DateTime.Now;
+            DateTime start = DateTime.Now;
             // TimeSpan.Seconds is only the seconds component, not the total elapsed time. The
             // value never reaches 60 here, because the loop ends by 10.
-            while (this.CardID.IsNullOrWhiteSpace() && new TimeSpan(DateTime.Now.Ticks - s.Ticks).Seconds < 10)
+            while (this.CardID.IsNullOrWhiteSpace() && new TimeSpan(DateTime.Now.Ticks - start.Ticks).Seconds < 10)
             {
                 System.Threading.Thread.Sleep(1000);
-                Memo = "读取中,剩余" + (10 - new TimeSpan(DateTime.Now.Ticks - s.Ticks).Seconds) + "秒";
+                Memo = "读取中,剩余" + (10 - new TimeSpan(DateTime.Now.Ticks - start.Ticks).Seconds) + "秒";
             }
 
             // "读取失败" is shown only when no card ID arrived, as in ChangeCardIDViewModel.

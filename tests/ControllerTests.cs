@@ -14,7 +14,7 @@ namespace ZalteTia.Tests
     /// controller stand-in on a pseudo-terminal; what was written is checked by reading it back (loadCache).
     /// </summary>
     [Collection("Controller")]
-    public class JobsTests
+    public class ControllerTests
     {
         static CacheManagement Cache => CacheManagement.Instance;
 
